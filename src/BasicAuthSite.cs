@@ -1,0 +1,28 @@
+using System.Web;
+using TinyDownloader.Sites;
+
+/// <summary>
+/// Only the host name and resume flag are set here; ResolveUrl just forwards to the base class.
+/// </summary>
+internal sealed class BasicAuthSite : WebHostBase
+{
+    public override bool SupportsResume()
+    {
+        return false;
+    }
+
+    public override string IsBusy()
+    {
+        return StringTable.Decode(1543894004);
+    }
+
+    public override void PrepareDownload()
+    {
+        string param = StringTable.Decode(1543895927) + HttpUtility.UrlEncode(Account.UserName) + StringTable.Decode(1543896079) + HttpUtility.UrlEncode(Account.Password) + StringTable.Decode(1543896066);
+    }
+
+    public override string ResolveUrl(string url)
+    {
+        return base.ResolveUrl(url);
+    }
+}

@@ -1,0 +1,23 @@
+using TinyDownloader.Sites;
+using System.Web;
+
+/// <summary>
+/// Always returns the same constant link, whatever the page holds.
+/// </summary>
+internal sealed class ConstantSite : HosterDownloadJob
+{
+    public override bool SupportsResume()
+    {
+        return false;
+    }
+
+    public override string IsBusy()
+    {
+        return StringTable.Decode(1543893422);
+    }
+
+    public override string ParseDownloadUrl(string htmlSource)
+    {
+        return StringTable.Decode(1543893404);
+    }
+}

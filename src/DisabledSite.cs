@@ -1,0 +1,17 @@
+using TinyDownloader.Sites;
+
+/// <summary>
+/// Only the host name is given; every other behaviour comes from WebHostBase.
+/// </summary>
+internal sealed class DisabledSite : WebHostBase
+{
+    public override bool SupportsResume()
+    {
+        return false;
+    }
+
+    public override string IsBusy()
+    {
+        return StringTable.Decode(1543896315);
+    }
+}

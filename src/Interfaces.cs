@@ -1,0 +1,34 @@
+using System;
+using TinyDownloader.Data;
+
+/// <summary>
+/// Members the site engines use to fill in an item.
+/// </summary>
+internal interface IDownloadItemData
+{
+    void SetDateAdded(DateTime dateAdded);
+    void SetHostKey(string hostKey);
+    void SetFileName(string fileName);
+    void AddDownloaded(long bytes);
+    void SetDownloaded(long downloaded);
+    void SetFileSize(long fileSize);
+    string GetUrl();
+    void SetUrl(string url);
+}
+
+internal interface IPartCountSource
+{
+    int GetPartCount();
+    void SetPartCount(int partCount);
+}
+
+/// <summary>
+/// Attach comes before Start; Start returns false when the download could not begin.
+/// </summary>
+internal interface IDownloadEngine
+{
+    void Attach(DownloadItem item);
+    void SetActive(bool active);
+    bool Start();
+    void Stop();
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using TinyDownloader.Sites;
+
+/// <summary>
+/// Pairs a lower-case host name with its hoster type for display.
+/// </summary>
+internal struct SiteInfo
+{
+    private string _hoster;
+    private HosterType _hostertype;
+
+    public string GetName()
+    {
+        return _hoster;
+    }
+
+    public void SetName(string name)
+    {
+        _hoster = name;
+    }
+
+    public HosterType GetHoster()
+    {
+        return _hostertype;
+    }
+
+    public void SetHoster(HosterType hosterType)
+    {
+        _hostertype = hosterType;
+    }
+}
+
+
+/// <summary>
+/// Finds download engines in the calling assembly by reflection and matches URLs to them by
+/// host-name suffix.
+/// </summary>
+internal static class SiteRegistry
+{
+    private static List<string> _haveAccount;
+    private static List<SiteInfo> _supportedHoster;
+
+    /// <summary>
+    /// Any parse failure counts as unsupported, so a malformed URL returns false and never throws.
+    /// </summary>
+    public static bool IsSupportedUrl(string url)
+    {
+        try
+        {
+            Uri uri = new Uri(url);
+
+            List<string> li = SupportedHosts();
+            foreach (string host in li)
+            {
+                if (CheckHost(host, url))
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+        catch
+        {
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Makes a fresh instance of every engine type on each call and returns the first match in type
+    /// order; null if none match. A malformed url throws UriFormatException from the first line.
+    /// </summary>
+    public static IDownloadEngine FindHoster(string url)
+    {
+        Uri uri = new Uri(url);
+        // GetCallingAssembly depends on which assembly calls this, so the scan only finds engines
+        // defined there.
+        Assembly assembly = Assembly.GetCallingAssembly();
+
+        foreach (Type t in assembly.GetTypes())
+        {
+            if (typeof(IDownloadEngine).IsAssignableFrom(t) && !t.IsAbstract)
+            {
+                IDownloadEngine host = (IDownloadEngine)Activator.CreateInstance(t);
+                // Only engines whose SupportsResume is true can be returned.
+                if (host.SupportsResume() && CheckHost(host.IsBusy(), url))
+                {
+                    return host;
+                }
+            }
+        }
+
+        return null;
+    }
+
+    /// <summary>
+    /// Matches in both directions: "dl.example.com" matches "example.com", and the reverse also
+    /// holds. The URL host is lower-cased, but hostName is only lower-cased in the second test.
+    /// </summary>
+    private static bool CheckHost(string hostName, string url)
+    {
+        try
+        {
+            Uri uri = new Uri(url);
+            if (uri.Host.ToLower().EndsWith(hostName))
+            {
+                return true;
+            }
+
+            if (hostName.ToLower().EndsWith(uri.Host))
+            {
+                return true;
+            }
+        }
+        catch
+        {
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// Built once and cached on first use. This is not thread-safe, so two first calls at once may
+    /// both scan.
+    /// </summary>
+    private static List<string> SupportedHosts()
+    {
+        if (_haveAccount == null)
+        {
+            _haveAccount = new List<string>();
+
+            Assembly assembly = Assembly.GetCallingAssembly();
+            foreach (Type t in assembly.GetTypes())
+            {
+                if (typeof(IDownloadEngine).IsAssignableFrom(t) && !t.IsAbstract)
+                {
+                    IDownloadEngine host = (IDownloadEngine)Activator.CreateInstance(t);
+                    if (host.SupportsResume())
+                    {
+                        // Names are stored lower-case to fit the lower-cased host in CheckHost.
+                        _haveAccount.Add(host.IsBusy().ToLower());
+                    }
+                }
+            }
+        }
+
+        return _haveAccount;
+    }
+
+    /// <summary>
+    /// Cached the same way as SupportedHosts, with the same filter, so both lists hold the same
+    /// engines.
+    /// </summary>
+    public static List<SiteInfo> GetSiteInfos()
+    {
+        if (_supportedHoster == null)
+        {
+            _supportedHoster = new List<SiteInfo>();
+
+            Assembly assembly = Assembly.GetCallingAssembly();
+            foreach (Type t in assembly.GetTypes())
+            {
+                if (typeof(IDownloadEngine).IsAssignableFrom(t) && !t.IsAbstract)
+                {
+                    IDownloadEngine host = (IDownloadEngine)Activator.CreateInstance(t);
+                    if (host.SupportsResume())
+                    {
+                        SiteInfo info = new SiteInfo();
+                        info.SetName(host.IsBusy().ToLower());
+                        info.SetHoster(host.GetHosterType());
+                        _supportedHoster.Add(info);
+                    }
+                }
+            }
+        }
+
+        return _supportedHoster;
+    }
+}

@@ -1,0 +1,12 @@
+using TinyDownloader.Sites;
+
+/// <summary>
+/// Only the host name is given; every other behaviour comes from WebHostBase.
+/// </summary>
+internal sealed class StubSite : WebHostBase
+{
+    public override string IsBusy()
+    {
+        return StringTable.Decode(1543896159);
+    }
+}

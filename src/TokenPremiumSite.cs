@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Web;
+using TinyDownloader.Sites;
+
+/// <summary>
+/// Signs in with the account's credentials, keeps the API token from the reply, and passes it with
+/// each link lookup.
+/// </summary>
+internal sealed class TokenPremiumSite : WebHostBase
+{
+    private string _api_token;
+
+    public override string IsBusy()
+    {
+        return StringTable.Decode(1543896498);
+    }
+
+    /// <summary>
+    /// Runs before ResolveUrl, which puts _api_token into every request URL; until this has
+    /// succeeded the token is null.
+    /// </summary>
+    public override void PrepareDownload()
+    {
+        // User name and password are URL-encoded so characters such as '&' or '=' cannot split the
+        // form fields.
+        string param = StringTable.Decode(1543896479) + HttpUtility.UrlEncode(Account.UserName) + StringTable.Decode(1543895207) + HttpUtility.UrlEncode(Account.Password);
+        PostForm(StringTable.Decode(1543896463), param, true);
+        ParseAPIToken();
+    }
+
+    /// <summary>
+    /// Reads the JSON reply to PostForm. A missing key throws KeyNotFoundException, and a
+    /// non-object value throws InvalidCastException; neither is caught here.
+    /// </summary>
+    private void ParseAPIToken()
+    {
+        JsonHelper s = new JsonHelper();
+        Dictionary<string, object> dict = s.DeserializeObject<Dictionary<string, object>>(ResponseText);
+        Dictionary<string, object> d = (Dictionary<string, object>)dict[StringTable.Decode(1543896418)];
+        _api_token = d[StringTable.Decode(1543896401)].ToString();
+    }
+
+    /// <summary>
+    /// Uses a separate WebClient, so the session cookies from PostForm are not sent; only the token
+    /// in the query string carries the sign-in.
+    /// </summary>
+    public override string ResolveUrl(string url)
+    {
+        // The url is appended as it is, without encoding, so any query characters in it become
+        // part of this request's query.
+        string uri = StringTable.Decode(1543896386) + _api_token + StringTable.Decode(1543896333) + url;
+        using (WebClient wc = new WebClient())
+        {
+            string r = wc.DownloadString(uri);
+
+            return ParseAPILink(r);
+        }
+    }
+
+    /// <summary>
+    /// Reads a nested object from the reply and takes one field from it as the direct link; a
+    /// missing key throws.
+    /// </summary>
+    private static string ParseAPILink(string response)
+    {
+        JsonHelper j = new JsonHelper();
+        Dictionary<string, object> dict = j.DeserializeObject<Dictionary<string, object>>(response);
+        Dictionary<string, object> d = (Dictionary<string, object>)dict[StringTable.Decode(1543896418)];
+
+        return d[StringTable.Decode(1543896321)].ToString();
+    }
+}
