@@ -14,7 +14,7 @@ sealed class CredentialsDialog : Form {
     public CredentialsDialog(string site) {
         InitializeComponent();
         // The window title joins a table string, the site name and a fixed suffix.
-        Text = StringTable.Get(1543884224) + site + " - Account Details";
+        Text = StringTable.LookupString(1543884224) + site + " - Account Details";
     }
 
     protected override void Dispose(bool disposing) {

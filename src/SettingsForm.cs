@@ -160,41 +160,41 @@ sealed class SettingsForm : Form
         behaviorPage.Controls.Add(grpApplication);
         behaviorPage.Controls.Add(grpGeneral);
         behaviorPage.Location = new System.Drawing.Point(4, 27);
-        behaviorPage.Name = StringTable.aeg(1543886558);
+        behaviorPage.Name = StringTable.LookupString(1543886558);
         this.behaviorPage.Padding = new System.Windows.Forms.Padding(3);
         behaviorPage.Size = new System.Drawing.Size(504, 447);
         behaviorPage.TabIndex = 2;
-        behaviorPage.Text = StringTable.aeg(1543886543);
+        behaviorPage.Text = StringTable.LookupString(1543886543);
         // 
         // grpApplication
         // 
         grpApplication.Controls.Add(checkAutoStart);
         grpApplication.Controls.Add(checkMinimizeToTray);
         this.grpApplication.Location = new System.Drawing.Point(12, 36);
-        this.grpApplication.Name = StringTable.aeg(1543891712);
+        this.grpApplication.Name = StringTable.LookupString(1543891712);
         this.grpApplication.Size = new System.Drawing.Size(477, 125);
         this.grpApplication.TabIndex = 14;
         this.grpApplication.TabStop = false;
-        this.grpApplication.Text = StringTable.aeg(1543891696);
+        this.grpApplication.Text = StringTable.LookupString(1543891696);
         // 
         // checkAutoStart
         // 
         this.checkAutoStart.AutoSize = true;
         this.checkAutoStart.Location = new System.Drawing.Point(17, 33);
-        this.checkAutoStart.Name = StringTable.aeg(1543891679);
+        this.checkAutoStart.Name = StringTable.LookupString(1543891679);
         this.checkAutoStart.Size = new System.Drawing.Size(190, 22);
         this.checkAutoStart.TabIndex = 8;
-        this.checkAutoStart.Text = StringTable.aeg(1543891655);
+        this.checkAutoStart.Text = StringTable.LookupString(1543891655);
         this.checkAutoStart.UseVisualStyleBackColor = true;
         // 
         // checkMinimizeToTray
         // 
         this.checkMinimizeToTray.AutoSize = true;
         this.checkMinimizeToTray.Location = new System.Drawing.Point(17, 75);
-        this.checkMinimizeToTray.Name = StringTable.aeg(1543891620);
+        this.checkMinimizeToTray.Name = StringTable.LookupString(1543891620);
         this.checkMinimizeToTray.Size = new System.Drawing.Size(241, 22);
         this.checkMinimizeToTray.TabIndex = 8;
-        this.checkMinimizeToTray.Text = StringTable.aeg(1543891602);
+        this.checkMinimizeToTray.Text = StringTable.LookupString(1543891602);
         this.checkMinimizeToTray.UseVisualStyleBackColor = true;
         // 
         // grpGeneral
@@ -203,20 +203,20 @@ sealed class SettingsForm : Form
         grpGeneral.Controls.Add(checkPcInfo);
         grpGeneral.Controls.Add(checkShowNotifications);
         this.grpGeneral.Location = new System.Drawing.Point(12, 217);
-        this.grpGeneral.Name = StringTable.aeg(1543891560);
+        this.grpGeneral.Name = StringTable.LookupString(1543891560);
         this.grpGeneral.Size = new System.Drawing.Size(477, 186);
         this.grpGeneral.TabIndex = 13;
         this.grpGeneral.TabStop = false;
-        this.grpGeneral.Text = StringTable.aeg(1543891544);
+        this.grpGeneral.Text = StringTable.LookupString(1543891544);
         // 
         // checkShowHidden
         // 
         this.checkShowHidden.AutoSize = true;
         this.checkShowHidden.Location = new System.Drawing.Point(17, 138);
-        this.checkShowHidden.Name = StringTable.aeg(1543891530);
+        this.checkShowHidden.Name = StringTable.LookupString(1543891530);
         this.checkShowHidden.Size = new System.Drawing.Size(259, 22);
         this.checkShowHidden.TabIndex = 11;
-        this.checkShowHidden.Text = StringTable.aeg(1543891500);
+        this.checkShowHidden.Text = StringTable.LookupString(1543891500);
         this.checkShowHidden.UseVisualStyleBackColor = true;
         // 
         // checkPcInfo
@@ -224,20 +224,20 @@ sealed class SettingsForm : Form
         this.checkPcInfo.AutoSize = true;
         this.checkPcInfo.Enabled = false;
         this.checkPcInfo.Location = new System.Drawing.Point(17, 36);
-        this.checkPcInfo.Name = StringTable.aeg(1543891463);
+        this.checkPcInfo.Name = StringTable.LookupString(1543891463);
         this.checkPcInfo.Size = new System.Drawing.Size(132, 22);
         this.checkPcInfo.TabIndex = 12;
-        this.checkPcInfo.Text = StringTable.aeg(1543891433);
+        this.checkPcInfo.Text = StringTable.LookupString(1543891433);
         this.checkPcInfo.UseVisualStyleBackColor = true;
         // 
         // checkShowNotifications
         // 
         this.checkShowNotifications.AutoSize = true;
         this.checkShowNotifications.Location = new System.Drawing.Point(17, 87);
-        this.checkShowNotifications.Name = StringTable.aeg(1543891415);
+        this.checkShowNotifications.Name = StringTable.LookupString(1543891415);
         this.checkShowNotifications.Size = new System.Drawing.Size(246, 22);
         this.checkShowNotifications.TabIndex = 12;
-        this.checkShowNotifications.Text = StringTable.aeg(1543891385);
+        this.checkShowNotifications.Text = StringTable.LookupString(1543891385);
         this.checkShowNotifications.UseVisualStyleBackColor = true;
         // 
         // optionsPage
@@ -247,11 +247,11 @@ sealed class SettingsForm : Form
         optionsPage.Controls.Add(grpSaveFolder);
 
         optionsPage.Location = new System.Drawing.Point(4, 27);
-        optionsPage.Name = StringTable.aeg(1543891346);
+        optionsPage.Name = StringTable.LookupString(1543891346);
         this.optionsPage.Padding = new System.Windows.Forms.Padding(3);
         optionsPage.Size = new System.Drawing.Size(504, 447);
         optionsPage.TabIndex = 0;
-        optionsPage.Text = StringTable.aeg(1543881873);
+        optionsPage.Text = StringTable.LookupString(1543881873);
         // 
         // grpConnection
         // 
@@ -262,20 +262,20 @@ sealed class SettingsForm : Form
         grpConnection.Controls.Add(labelRetryCount);
         grpConnection.Controls.Add(labelMaxConnections);
         this.grpConnection.Location = new System.Drawing.Point(13, 125);
-        this.grpConnection.Name = StringTable.aeg(1543891329);
+        this.grpConnection.Name = StringTable.LookupString(1543891329);
         this.grpConnection.Size = new System.Drawing.Size(483, 147);
         this.grpConnection.TabIndex = 9;
         this.grpConnection.TabStop = false;
-        this.grpConnection.Text = StringTable.aeg(1543891313);
+        this.grpConnection.Text = StringTable.LookupString(1543891313);
         // 
         // labelThreadCount
         // 
         this.labelThreadCount.AutoSize = true;
         this.labelThreadCount.Location = new System.Drawing.Point(15, 33);
-        this.labelThreadCount.Name = StringTable.aeg(1543886319);
+        this.labelThreadCount.Name = StringTable.LookupString(1543886319);
         this.labelThreadCount.Size = new System.Drawing.Size(262, 18);
         this.labelThreadCount.TabIndex = 7;
-        this.labelThreadCount.Text = StringTable.aeg(1543891298);
+        this.labelThreadCount.Text = StringTable.LookupString(1543891298);
         // 
         // numericRetryCount
         // 
@@ -285,7 +285,7 @@ sealed class SettingsForm : Form
 																																									 0,
 																																									 0,
 																																									 0});
-        this.numericRetryCount.Name = StringTable.aeg(1543891259);
+        this.numericRetryCount.Name = StringTable.LookupString(1543891259);
         this.numericRetryCount.Size = new System.Drawing.Size(93, 24);
         this.numericRetryCount.TabIndex = 6;
         this.numericRetryCount.Visible = false;
@@ -303,7 +303,7 @@ sealed class SettingsForm : Form
 																																									 0,
 																																									 0,
 																																									 0});
-        this.numericMaxConnections.Name = StringTable.aeg(1543891237);
+        this.numericMaxConnections.Name = StringTable.LookupString(1543891237);
         this.numericMaxConnections.Size = new System.Drawing.Size(93, 24);
         this.numericMaxConnections.TabIndex = 6;
         this.numericMaxConnections.Value = new decimal(new int[] {
@@ -320,7 +320,7 @@ sealed class SettingsForm : Form
 																																									 0,
 																																									 0,
 																																									 0});
-        this.numericThreadCount.Name = StringTable.aeg(1543891218);
+        this.numericThreadCount.Name = StringTable.LookupString(1543891218);
         this.numericThreadCount.Size = new System.Drawing.Size(93, 24);
         this.numericThreadCount.TabIndex = 6;
         this.numericThreadCount.Value = new decimal(new int[] {
@@ -333,40 +333,40 @@ sealed class SettingsForm : Form
         // 
         this.labelRetryCount.AutoSize = true;
         this.labelRetryCount.Location = new System.Drawing.Point(15, 105);
-        this.labelRetryCount.Name = StringTable.aeg(1543886159);
+        this.labelRetryCount.Name = StringTable.LookupString(1543886159);
         this.labelRetryCount.Size = new System.Drawing.Size(227, 18);
         this.labelRetryCount.TabIndex = 7;
-        this.labelRetryCount.Text = StringTable.aeg(1543891196);
+        this.labelRetryCount.Text = StringTable.LookupString(1543891196);
         this.labelRetryCount.Visible = false;
         // 
         // labelMaxConnections
         // 
         this.labelMaxConnections.AutoSize = true;
         this.labelMaxConnections.Location = new System.Drawing.Point(15, 69);
-        this.labelMaxConnections.Name = StringTable.aeg(1543884560);
+        this.labelMaxConnections.Name = StringTable.LookupString(1543884560);
         this.labelMaxConnections.Size = new System.Drawing.Size(211, 18);
         this.labelMaxConnections.TabIndex = 7;
-        this.labelMaxConnections.Text = StringTable.aeg(1543891160);
+        this.labelMaxConnections.Text = StringTable.LookupString(1543891160);
         // 
         // grpDownload
         // 
         grpDownload.Controls.Add(checkConfirmExit);
         grpDownload.Controls.Add(checkAutoHide);
         this.grpDownload.Location = new System.Drawing.Point(13, 300);
-        this.grpDownload.Name = StringTable.aeg(1543891124);
+        this.grpDownload.Name = StringTable.LookupString(1543891124);
         this.grpDownload.Size = new System.Drawing.Size(483, 129);
         this.grpDownload.TabIndex = 8;
         this.grpDownload.TabStop = false;
-        this.grpDownload.Text = StringTable.aeg(1543891108);
+        this.grpDownload.Text = StringTable.LookupString(1543891108);
         // 
         // checkConfirmExit
         // 
         this.checkConfirmExit.AutoSize = true;
         this.checkConfirmExit.Location = new System.Drawing.Point(18, 44);
-        this.checkConfirmExit.Name = StringTable.aeg(1543891095);
+        this.checkConfirmExit.Name = StringTable.LookupString(1543891095);
         this.checkConfirmExit.Size = new System.Drawing.Size(225, 22);
         this.checkConfirmExit.TabIndex = 0;
-        this.checkConfirmExit.Text = StringTable.aeg(1543891067);
+        this.checkConfirmExit.Text = StringTable.LookupString(1543891067);
         this.checkConfirmExit.UseVisualStyleBackColor = true;
         // 
         // checkAutoHide
@@ -374,10 +374,10 @@ sealed class SettingsForm : Form
         this.checkAutoHide.AutoSize = true;
         this.checkAutoHide.Enabled = false;
         this.checkAutoHide.Location = new System.Drawing.Point(17, 88);
-        this.checkAutoHide.Name = StringTable.aeg(1543891031);
+        this.checkAutoHide.Name = StringTable.LookupString(1543891031);
         this.checkAutoHide.Size = new System.Drawing.Size(247, 22);
         this.checkAutoHide.TabIndex = 0;
-        this.checkAutoHide.Text = StringTable.aeg(1543890997);
+        this.checkAutoHide.Text = StringTable.LookupString(1543890997);
         this.checkAutoHide.UseVisualStyleBackColor = true;
         this.checkAutoHide.Visible = false;
         // 
@@ -386,24 +386,24 @@ sealed class SettingsForm : Form
         this.grpSaveFolder.Controls.Add(this.textSaveFolder);
         this.grpSaveFolder.Controls.Add(this.btnSaveFolder);
         this.grpSaveFolder.Location = new System.Drawing.Point(13, 18);
-        this.grpSaveFolder.Name = StringTable.aeg(1543882815);
+        this.grpSaveFolder.Name = StringTable.LookupString(1543882815);
         this.grpSaveFolder.Size = new System.Drawing.Size(483, 87);
         this.grpSaveFolder.TabIndex = 8;
         this.grpSaveFolder.TabStop = false;
-        this.grpSaveFolder.Text = StringTable.aeg(1543890957);
+        this.grpSaveFolder.Text = StringTable.LookupString(1543890957);
         // 
         // textSaveFolder
         // 
         this.textSaveFolder.Location = new System.Drawing.Point(17, 32);
         this.textSaveFolder.MaxLength = 250;
-        this.textSaveFolder.Name = StringTable.aeg(1543892985);
+        this.textSaveFolder.Name = StringTable.LookupString(1543892985);
         this.textSaveFolder.Size = new System.Drawing.Size(417, 24);
         this.textSaveFolder.TabIndex = 6;
         // 
         // btnSaveFolder
         // 
         this.btnSaveFolder.Location = new System.Drawing.Point(440, 31);
-        this.btnSaveFolder.Name = StringTable.aeg(1543892961);
+        this.btnSaveFolder.Name = StringTable.LookupString(1543892961);
         this.btnSaveFolder.Size = new System.Drawing.Size(29, 27);
         this.btnSaveFolder.TabIndex = 7;
         this.btnSaveFolder.Text = "...";
@@ -417,19 +417,19 @@ sealed class SettingsForm : Form
         
         this.sitesPage.Location = new System.Drawing.Point(4, 27);
         this.sitesPage.Margin = new System.Windows.Forms.Padding(0);
-        this.sitesPage.Name = StringTable.aeg(1543892937);
+        this.sitesPage.Name = StringTable.LookupString(1543892937);
         this.sitesPage.Size = new System.Drawing.Size(504, 447);
         this.sitesPage.TabIndex = 1;
-        this.sitesPage.Text = StringTable.aeg(1543892913);
+        this.sitesPage.Text = StringTable.LookupString(1543892913);
         // 
         // labelSitesInfo
         // 
         this.labelSitesInfo.AutoSize = true;
         this.labelSitesInfo.Location = new System.Drawing.Point(17, 417);
-        this.labelSitesInfo.Name = StringTable.aeg(1543883147);
+        this.labelSitesInfo.Name = StringTable.LookupString(1543883147);
         this.labelSitesInfo.Size = new System.Drawing.Size(307, 18);
         this.labelSitesInfo.TabIndex = 1;
-        this.labelSitesInfo.Text = StringTable.aeg(1543892895);
+        this.labelSitesInfo.Text = StringTable.LookupString(1543892895);
         // 
         // lvSites
         // 
@@ -441,7 +441,7 @@ sealed class SettingsForm : Form
         this.lvSites.Dock = System.Windows.Forms.DockStyle.Top;
         this.lvSites.FullRowSelect = true;
         this.lvSites.Location = new System.Drawing.Point(0, 0);
-        this.lvSites.Name = StringTable.aeg(1543892837);
+        this.lvSites.Name = StringTable.LookupString(1543892837);
         this.lvSites.Size = new System.Drawing.Size(504, 406);
         this.lvSites.SmallImageList = this.ilsSites;
         this.lvSites.TabIndex = 0;
@@ -453,22 +453,22 @@ sealed class SettingsForm : Form
         // 
         // colName
         // 
-        this.colName.Text = StringTable.aeg(1543892813);
+        this.colName.Text = StringTable.LookupString(1543892813);
         this.colName.Width = 170;
         // 
         // colUserName
         // 
-        this.colUserName.Text = StringTable.aeg(1543892802);
+        this.colUserName.Text = StringTable.LookupString(1543892802);
         this.colUserName.Width = 110;
         // 
         // colPassword
         // 
-        this.colPassword.Text = StringTable.aeg(1543884081);
+        this.colPassword.Text = StringTable.LookupString(1543884081);
         this.colPassword.Width = 80;
         // 
         // colAccount
         // 
-        this.colAccount.Text = StringTable.aeg(1543892786);
+        this.colAccount.Text = StringTable.LookupString(1543892786);
         this.colAccount.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
         this.colAccount.Width = 100;
         // 
@@ -481,10 +481,10 @@ sealed class SettingsForm : Form
         // butOk
         // 
         this.butOk.Location = new System.Drawing.Point(149, 484);
-        this.butOk.Name = StringTable.aeg(1543883192);
+        this.butOk.Name = StringTable.LookupString(1543883192);
         this.butOk.Size = new System.Drawing.Size(89, 35);
         this.butOk.TabIndex = 6;
-        this.butOk.Text = StringTable.aeg(1543883180);
+        this.butOk.Text = StringTable.LookupString(1543883180);
         this.butOk.UseVisualStyleBackColor = true;
         this.butOk.Click += new System.EventHandler(this.Method_Global_ButOk);
         // 
@@ -492,10 +492,10 @@ sealed class SettingsForm : Form
         // 
         this.butCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
         this.butCancel.Location = new System.Drawing.Point(244, 484);
-        this.butCancel.Name = StringTable.aeg(1543882882);
+        this.butCancel.Name = StringTable.LookupString(1543882882);
         this.butCancel.Size = new System.Drawing.Size(89, 35);
         this.butCancel.TabIndex = 6;
-        this.butCancel.Text = StringTable.aeg(1543882866);
+        this.butCancel.Text = StringTable.LookupString(1543882866);
         this.butCancel.UseVisualStyleBackColor = true;
         this.butCancel.Click += new System.EventHandler(this.Method_Global_ButCancel);
         // 
@@ -508,13 +508,13 @@ sealed class SettingsForm : Form
         this.Controls.Add(this.butCancel);
         this.Controls.Add(this.butOk);
         this.Controls.Add(this.tabControlOptions);
-        this.Font = new System.Drawing.Font(StringTable.aeg(1543884525), 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(161)));
+        this.Font = new System.Drawing.Font(StringTable.LookupString(1543884525), 9F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(161)));
         this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
         this.MaximizeBox = false;
-        this.Name = StringTable.aeg(1543887407);
+        this.Name = StringTable.LookupString(1543887407);
         this.ShowInTaskbar = false;
         this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
-        this.Text = StringTable.aeg(1543887407);
+        this.Text = StringTable.LookupString(1543887407);
         this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.OnClosed);
         this.tabControlOptions.ResumeLayout(false);
         this.behaviorPage.ResumeLayout(false);
@@ -647,7 +647,7 @@ sealed class SettingsForm : Form
         FolderBrowserDialog folderBrowserDialog;
 
         FolderBrowserDialog folderBrowserDialog1 = new FolderBrowserDialog();
-        folderBrowserDialog1.Description = StringTable.aeg(1543892748);
+        folderBrowserDialog1.Description = StringTable.LookupString(1543892748);
         folderBrowserDialog = folderBrowserDialog1;
 
         // Preselect the current folder only if it exists; otherwise the dialog opens at its
@@ -695,9 +695,9 @@ sealed class SettingsForm : Form
     public void LoadHosts()
     {
         this.UiLoadIcons();
-        this.lvSites.Groups.Add(Enum.GetName(typeof(TinyDownloader.Sites.HosterType), TinyDownloader.Sites.HosterType.File), StringTable.aeg(1543892709));
-        this.lvSites.Groups.Add(Enum.GetName(typeof(TinyDownloader.Sites.HosterType), TinyDownloader.Sites.HosterType.Video), StringTable.aeg(1543892688));
-        this.lvSites.Groups.Add(Enum.GetName(typeof(TinyDownloader.Sites.HosterType), TinyDownloader.Sites.HosterType.Adult), StringTable.aeg(1543892668));
+        this.lvSites.Groups.Add(Enum.GetName(typeof(TinyDownloader.Sites.HosterType), TinyDownloader.Sites.HosterType.File), StringTable.LookupString(1543892709));
+        this.lvSites.Groups.Add(Enum.GetName(typeof(TinyDownloader.Sites.HosterType), TinyDownloader.Sites.HosterType.Video), StringTable.LookupString(1543892688));
+        this.lvSites.Groups.Add(Enum.GetName(typeof(TinyDownloader.Sites.HosterType), TinyDownloader.Sites.HosterType.Adult), StringTable.LookupString(1543892668));
 
         foreach (SiteInfo current in SiteRegistry.GetSiteInfos())
         {
@@ -713,7 +713,7 @@ sealed class SettingsForm : Form
                     flag = true;
                     listViewItem.SubItems.Add(host.UserName);
                     // The password itself is never shown, only a fixed marker when one is set.
-                    listViewItem.SubItems.Add(string.IsNullOrEmpty(host.Password) ? string.Empty : StringTable.aeg(1543892648));
+                    listViewItem.SubItems.Add(string.IsNullOrEmpty(host.Password) ? string.Empty : StringTable.LookupString(1543892648));
                     listViewItem.SubItems.Add(string.Empty);
                     break;
                 }
@@ -735,7 +735,7 @@ sealed class SettingsForm : Form
             // column 3 as "no link".
             if (listViewItem.Group.Name == Enum.GetName(typeof(TinyDownloader.Sites.HosterType), TinyDownloader.Sites.HosterType.File))
             {
-                listViewItem.SubItems[3].Text = StringTable.aeg(1543892639);
+                listViewItem.SubItems[3].Text = StringTable.LookupString(1543892639);
             }
         }
         foreach (ListViewGroup listViewGroup in this.lvSites.Groups)
@@ -743,7 +743,7 @@ sealed class SettingsForm : Form
             ListViewGroup group = listViewGroup;
             // This runs after every item has a group, so the count appended to each header is
             // final.
-            group.Header = group.Header + StringTable.aeg(1543892617) + listViewGroup.Items.Count + " ::";
+            group.Header = group.Header + StringTable.LookupString(1543892617) + listViewGroup.Items.Count + " ::";
         }
         foreach (ListViewGroup listViewGroup2 in this.lvSites.Groups)
         {
@@ -792,7 +792,7 @@ sealed class SettingsForm : Form
             // Update the row in place so the list matches without rebuilding it, and mask the
             // password the same way LoadHosts does.
             this.lvSites.SelectedItems[0].SubItems[1].Text = options.GetUserName();
-            this.lvSites.SelectedItems[0].SubItems[2].Text = string.IsNullOrEmpty(options.GetPassword()) ? string.Empty : StringTable.aeg(1543892648);
+            this.lvSites.SelectedItems[0].SubItems[2].Text = string.IsNullOrEmpty(options.GetPassword()) ? string.Empty : StringTable.LookupString(1543892648);
         }
     }
 
