@@ -15,20 +15,20 @@ internal sealed class PreferredLinkResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return StringTable.LookupString(1543889199); }
+        return StringTable.LookupString(1543889199);
     }
 
-    public override HosterType Type
+    public override HosterType GetHosterType()
     {
-        get { return HosterType.Adult; }
+        return HosterType.Adult;
     }
 
     public override string ParseDownloadUrl(string page)
     {
         string text = HttpUtility.HtmlDecode(page);
-        List<string> elements = GetElements(text, this.linkPattern, true);
+        List<string> elements = ExtractMatches(text, this.linkPattern, true);
         List<string> list = new List<string>();
         foreach (string str in elements)
         {
@@ -72,14 +72,14 @@ internal sealed class HashSplitResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return StringTable.LookupString(1543889173); }
+        return StringTable.LookupString(1543889173);
     }
 
-    public override HosterType Type
+    public override HosterType GetHosterType()
     {
-        get { return HosterType.Adult; }
+        return HosterType.Adult;
     }
 
     public override string ParseDownloadUrl(string page)
@@ -92,7 +92,7 @@ internal sealed class HashSplitResolver : HosterDownloadJob
         {
             str = HttpUtility.HtmlDecode(page);
             str = HttpUtility.UrlDecode(str);
-            elements = GetElements(str, StringTable.LookupString(1543889155), false);
+            elements = ExtractMatches(str, StringTable.LookupString(1543889155), false);
             list = new List<string>();
             foreach (string element in elements)
             {
@@ -126,15 +126,15 @@ internal sealed class QuoteSplitResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return StringTable.LookupString(1543889095); }
+        return StringTable.LookupString(1543889095);
     }
 
 
-    public override HosterType Type
+    public override HosterType GetHosterType()
     {
-        get { return HosterType.Adult; }
+        return HosterType.Adult;
     }
 
     public override string ParseDownloadUrl(string page)
@@ -146,7 +146,7 @@ internal sealed class QuoteSplitResolver : HosterDownloadJob
         {
             str2 = HttpUtility.HtmlDecode(page);
             str2 = HttpUtility.UrlDecode(str2);
-            elements = GetElements(str2, StringTable.LookupString(1543889070), false);
+            elements = ExtractMatches(str2, StringTable.LookupString(1543889070), false);
             strArray = elements[0].Split('\'');
             string str3 = strArray[0];
             // The extracted text is decoded again in reverse order: URL first, then HTML.
@@ -167,16 +167,16 @@ internal sealed class FirstMatchResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return StringTable.LookupString(1543888979); }
+        return StringTable.LookupString(1543888979);
     }
 
 
 
-    public override HosterType Type
+    public override HosterType GetHosterType()
     {
-        get { return HosterType.Adult; }
+        return HosterType.Adult;
     }
 
     public override string ParseDownloadUrl(string page)
@@ -185,7 +185,7 @@ internal sealed class FirstMatchResolver : HosterDownloadJob
         {
             string str = HttpUtility.HtmlDecode(page);
             str = HttpUtility.UrlDecode(str);
-            List<string> elements = GetElements(str, StringTable.LookupString(1543888957), false);
+            List<string> elements = ExtractMatches(str, StringTable.LookupString(1543888957), false);
             // No match makes elements[0] throw, giving an empty string.
             return elements[0];
         }
@@ -202,15 +202,15 @@ internal sealed class UrlDecodedFirstResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return StringTable.LookupString(1543889029); }
+        return StringTable.LookupString(1543889029);
     }
 
 
-    public override HosterType Type
+    public override HosterType GetHosterType()
     {
-        get { return HosterType.Adult; }
+        return HosterType.Adult;
     }
 
     public override string ParseDownloadUrl(string page)
@@ -222,7 +222,7 @@ internal sealed class UrlDecodedFirstResolver : HosterDownloadJob
         {
             str2 = HttpUtility.HtmlDecode(page);
             // Only HTML decoding is applied before matching. Each match is URL-decoded afterwards.
-            elements = GetElements(str2, StringTable.LookupString(1543889005), false);
+            elements = ExtractMatches(str2, StringTable.LookupString(1543889005), false);
             List<string> list = new List<string>();
             foreach (string str4 in elements)
             {
@@ -253,14 +253,14 @@ internal sealed class GreaterThanSplitResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return StringTable.LookupString(1543888925); }
+        return StringTable.LookupString(1543888925);
     }
 
-    public override HosterType Type
+    public override HosterType GetHosterType()
     {
-        get { return HosterType.Adult; }
+        return HosterType.Adult;
     }
 
     public override string ParseDownloadUrl(string page)
@@ -274,14 +274,14 @@ internal sealed class GreaterThanSplitResolver : HosterDownloadJob
         {
             str2 = HttpUtility.HtmlDecode(page);
             str2 = HttpUtility.UrlDecode(str2);
-            elements = GetElements(str2, StringTable.LookupString(1543888907), false);
+            elements = ExtractMatches(str2, StringTable.LookupString(1543888907), false);
             // The match is cut at the first '>', and that part fills the format's placeholder.
             strArray = elements[0].Split('>');
             str3 = strArray[0];
             str4 = string.Format(StringTable.LookupString(1543890929), str3);
             page = FetchPage(str4);
             // The second page is matched without any decoding.
-            elements = GetElements(page, StringTable.LookupString(1543890854), false);
+            elements = ExtractMatches(page, StringTable.LookupString(1543890854), false);
             return elements[0];
         }
         catch (Exception)
@@ -301,14 +301,14 @@ internal sealed class CookieFollowingResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return StringTable.LookupString(1543890821); }
+        return StringTable.LookupString(1543890821);
     }
 
-    public override HosterType Type
+    public override HosterType GetHosterType()
     {
-        get { return HosterType.Adult; }
+        return HosterType.Adult;
     }
 
     public override string ParseDownloadUrl(string page)
@@ -325,8 +325,8 @@ internal sealed class CookieFollowingResolver : HosterDownloadJob
         try
         {
             str3 = HttpUtility.HtmlDecode(page);
-            str4 = this.GetElements(str3, StringTable.LookupString(1543890801), false)[0].Replace(StringTable.LookupString(1543890790), string.Empty).Replace(StringTable.LookupString(1543890777), string.Empty).Replace(StringTable.LookupString(1543890769), string.Empty);
-            str5 = this.GetElements(str3, StringTable.LookupString(1543890761), false)[0].Replace(StringTable.LookupString(1543890745), String.Empty)
+            str4 = this.ExtractMatches(str3, StringTable.LookupString(1543890801), false)[0].Replace(StringTable.LookupString(1543890790), string.Empty).Replace(StringTable.LookupString(1543890777), string.Empty).Replace(StringTable.LookupString(1543890769), string.Empty);
+            str5 = this.ExtractMatches(str3, StringTable.LookupString(1543890761), false)[0].Replace(StringTable.LookupString(1543890745), String.Empty)
                 .Replace(StringTable.LookupString(1543890777), String.Empty)
                 .Replace(StringTable.LookupString(1543890769), String.Empty);
             str11 = String.Format(StringTable.LookupString(1543890735), str4.Trim(), str5.Trim());
@@ -483,14 +483,14 @@ internal sealed class ConcatenatedLinkResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return StringTable.LookupString(1543890355); }
+        return StringTable.LookupString(1543890355);
     }
 
-    public override HosterType Type
+    public override HosterType GetHosterType()
     {
-        get { return HosterType.Adult; }
+        return HosterType.Adult;
     }
 
     /// <summary>
@@ -499,10 +499,10 @@ internal sealed class ConcatenatedLinkResolver : HosterDownloadJob
     public override string ParseDownloadUrl(string page)
     {
         string str2 = HttpUtility.HtmlDecode(page);
-        List<string> elements = GetElements(str2, StringTable.LookupString(1543890334), false);
-        List<string> list2 = GetElements(str2, StringTable.LookupString(1543890314), false);
+        List<string> elements = ExtractMatches(str2, StringTable.LookupString(1543890334), false);
+        List<string> list2 = ExtractMatches(str2, StringTable.LookupString(1543890314), false);
         // The third pattern runs on the first match of the second pattern, not on the page.
-        List<string> list3 = GetElements(list2[0], StringTable.LookupString(1543890296), false);
+        List<string> list3 = ExtractMatches(list2[0], StringTable.LookupString(1543890296), false);
         elements[0] = elements[0].Replace(StringTable.LookupString(1543890236), StringTable.LookupString(1543889307));
         list2[0] = list2[0].Replace(StringTable.LookupString(1543890227), string.Empty);
         List<string> list = new List<string>();
@@ -536,14 +536,14 @@ internal sealed class RetryingLinkResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return StringTable.LookupString(1543890207); }
+        return StringTable.LookupString(1543890207);
     }
 
-    public override HosterType Type
+    public override HosterType GetHosterType()
     {
-        get { return HosterType.Adult; }
+        return HosterType.Adult;
     }
 
     public override string ParseDownloadUrl(string page)
@@ -591,7 +591,7 @@ internal sealed class RetryingLinkResolver : HosterDownloadJob
             str2 = HttpUtility.UrlDecode(str2);
             string str11 = HttpUtility.HtmlDecode(str2);
             str11 = HttpUtility.UrlDecode(str11);
-            source = GetElements(str11, StringTable.LookupString(1543890140), false);
+            source = ExtractMatches(str11, StringTable.LookupString(1543890140), false);
             list3 = new List<string>();
             foreach (string str12 in source)
             {
@@ -640,14 +640,14 @@ internal sealed class BackslashSplitResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return StringTable.LookupString(1543890122); }
+        return StringTable.LookupString(1543890122);
     }
 
-    public override HosterType Type
+    public override HosterType GetHosterType()
     {
-        get { return HosterType.Adult; }
+        return HosterType.Adult;
     }
 
     public override string ParseDownloadUrl(string page)
@@ -655,7 +655,7 @@ internal sealed class BackslashSplitResolver : HosterDownloadJob
         try
         {
             string str2 = HttpUtility.HtmlDecode(page);
-            List<string> elements = GetElements(str2, StringTable.LookupString(1543890096), false);
+            List<string> elements = ExtractMatches(str2, StringTable.LookupString(1543890096), false);
             List<string> list = new List<string>();
             foreach (string str3 in elements)
             {
@@ -693,14 +693,14 @@ internal sealed class LowerCaseMatchResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return StringTable.LookupString(1543889955); }
+        return StringTable.LookupString(1543889955);
     }
 
-    public override HosterType Type
+    public override HosterType GetHosterType()
     {
-        get { return HosterType.Adult; }
+        return HosterType.Adult;
     }
 
     public override string ParseDownloadUrl(string page)
@@ -718,7 +718,7 @@ internal sealed class LowerCaseMatchResolver : HosterDownloadJob
             list2 = new List<string>();
             str3 = HttpUtility.HtmlDecode(page);
             list3 = new List<string>();
-            list3 = GetElements(str3, StringTable.LookupString(1543889928), false);
+            list3 = ExtractMatches(str3, StringTable.LookupString(1543889928), false);
             str4 = string.Empty;
             foreach (string str5 in list3)
             {
@@ -731,11 +731,11 @@ internal sealed class LowerCaseMatchResolver : HosterDownloadJob
             str8 = FetchPage(str4);
             str8 = HttpUtility.HtmlDecode(str8);
             list = new List<string>();
-            list = GetElements(str8, StringTable.LookupString(1543896006), false);
+            list = ExtractMatches(str8, StringTable.LookupString(1543896006), false);
             // If the fetched page has no matches, the original page is searched instead.
             if (list.Count == 0x0)
             {
-                list = GetElements(str3, StringTable.LookupString(1543896006), false);
+                list = ExtractMatches(str3, StringTable.LookupString(1543896006), false);
             }
             foreach (string str9 in list)
             {

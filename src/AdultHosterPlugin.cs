@@ -12,9 +12,9 @@ internal sealed class AdultHosterPlugin : HosterDownloadJob
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override string GetDisplayName()
+    public override string IsBusy()
     {
-        return StringTable.GetString(1543889633);
+        return StringTable.LookupString(1543889633);
     }
 
     [System.Runtime.CompilerServices.SpecialName]
@@ -34,7 +34,7 @@ internal sealed class AdultHosterPlugin : HosterDownloadJob
             string HTML = HttpUtility.HtmlDecode(@as);
             HTML = HttpUtility.UrlDecode(HTML);
 
-            List<string> aSource = this.ExtractMatches(HTML, StringTable.GetString(1543889611), false);
+            List<string> aSource = this.ExtractMatches(HTML, StringTable.LookupString(1543889611), false);
             List<string> L3 = new List<string>();
 
             foreach (string str in aSource)
@@ -42,13 +42,13 @@ internal sealed class AdultHosterPlugin : HosterDownloadJob
                 // Each match is split on a single separator character; the looked-up string must
                 // be non-empty or Convert.ToChar throws, which the catch turns into an empty
                 // result.
-                string[] tmp = str.Split(new char[] { Convert.ToChar(StringTable.GetString(1543891989)) });
+                string[] tmp = str.Split(new char[] { Convert.ToChar(StringTable.LookupString(1543891989)) });
 
                 foreach (string t in tmp)
                 {
                     // The comparison lowercases only the fragment, so the marker must already be
                     // lowercase to match.
-                    if (t.ToLower().Contains(StringTable.GetString(1543889587)))
+                    if (t.ToLower().Contains(StringTable.LookupString(1543889587)))
                     {
                         L3.Add(t);
                     }

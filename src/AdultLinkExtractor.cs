@@ -5,9 +5,9 @@ using TinyDownloader.Sites;
 
 internal sealed class AdultLinkExtractor : HosterDownloadJob
 {
-    public override string IsBusy { get { return "www.eendoo.co"; } }
+    public override string IsBusy() { return "www.eendoo.co"; }
 
-    public override HosterType HosterType { get { return HosterType.Adult; } }
+    public override HosterType GetHosterType() { return HosterType.Adult; }
 
     public override string ParseDownloadUrl(string Page)
     {

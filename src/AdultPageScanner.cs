@@ -5,8 +5,8 @@ using TinyDownloader.Sites;
 
 internal sealed class AdultPageScanner : HosterDownloadJob
 {
-    public override string IsBusy { get { return "redporntube.eu"; } }
-    public override HosterType HosterType { get { return HosterType.Adult; } }
+    public override string IsBusy() { return "redporntube.eu"; }
+    public override HosterType GetHosterType() { return HosterType.Adult; }
     public override string ParseDownloadUrl(string Page)
     {
         try
@@ -16,7 +16,7 @@ internal sealed class AdultPageScanner : HosterDownloadJob
             List<string> Matches = ExtractMatches(Source, linkPattern, false);
             foreach (string Match in Matches)
             {
-                string[] TestArray = { StringTable.Get(1543892478), StringTable.Get(1543889646) };
+                string[] TestArray = { StringTable.LookupString(1543892478), StringTable.LookupString(1543889646) };
                 foreach (string Test in TestArray)
                 {
                     if (Match.Contains(Test))

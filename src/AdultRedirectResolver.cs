@@ -5,9 +5,9 @@ using TinyDownloader.Sites;
 
 internal sealed class AdultRedirectResolver : HosterDownloadJob
 {
-    public override string IsBusy { get { return "privacyyv.com"; } }
+    public override string IsBusy() { return "privacyyv.com"; }
 
-    public override HosterType HosterType { get { return HosterType.Adult; } }
+    public override HosterType GetHosterType() { return HosterType.Adult; }
 
     public override string ParseDownloadUrl(string na)
     {
@@ -24,7 +24,7 @@ internal sealed class AdultRedirectResolver : HosterDownloadJob
             name = HttpUtility.HtmlDecode(na);
             seq = ExtractMatches(name, "</script>", false);
             str = HttpUtility.UrlDecode(seq[0].Replace("$.post('/pl0y3r/siplay.php','", string.Empty));
-            char[] separator = new char[] { Convert.ToChar(StringTable.Get(1543891989)) };
+            char[] separator = new char[] { Convert.ToChar(StringTable.LookupString(1543891989)) };
             strArray = str.Split(separator);
             str2 = strArray[2];
             str2 = str2.Replace("'", "|");
@@ -39,10 +39,10 @@ internal sealed class AdultRedirectResolver : HosterDownloadJob
             {
                 if (key.Contains("1080p"))
                 {
-                    str2 = key.Replace(StringTable.Get(1543895819), string.Empty);
+                    str2 = key.Replace(StringTable.LookupString(1543895819), string.Empty);
                 }
             }
-            str2 = str2.Replace(StringTable.Get(1543895807), "|");
+            str2 = str2.Replace(StringTable.LookupString(1543895807), "|");
             str2 = str2.Replace(' ', '#');
             char[] chArray2 = new char[1] { '#' };
             strArray2 = str2.Split(chArray2);

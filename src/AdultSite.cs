@@ -16,7 +16,7 @@ internal sealed class AdultSite : HosterDownloadJob
 
     public override string IsBusy()
     {
-        return StringTable.Decode(1543894627);
+        return StringTable.LookupString(1543894627);
     }
 
     /// <summary>
@@ -30,7 +30,7 @@ internal sealed class AdultSite : HosterDownloadJob
 
         for (int i = 0; i < urlList.Count; i++)
         {
-            if (urlList[i].Contains(StringTable.Decode(1543892478)))
+            if (urlList[i].Contains(StringTable.LookupString(1543892478)))
             {
                 return urlList[i];
             }

@@ -13,12 +13,12 @@ internal sealed class BasicAuthSite : WebHostBase
 
     public override string IsBusy()
     {
-        return StringTable.Decode(1543894004);
+        return StringTable.LookupString(1543894004);
     }
 
     public override void PrepareDownload()
     {
-        string param = StringTable.Decode(1543895927) + HttpUtility.UrlEncode(Account.UserName) + StringTable.Decode(1543896079) + HttpUtility.UrlEncode(Account.Password) + StringTable.Decode(1543896066);
+        string param = StringTable.LookupString(1543895927) + HttpUtility.UrlEncode(Account.UserName) + StringTable.LookupString(1543896079) + HttpUtility.UrlEncode(Account.Password) + StringTable.LookupString(1543896066);
     }
 
     public override string ResolveUrl(string url)

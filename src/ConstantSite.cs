@@ -13,11 +13,11 @@ internal sealed class ConstantSite : HosterDownloadJob
 
     public override string IsBusy()
     {
-        return StringTable.Decode(1543893422);
+        return StringTable.LookupString(1543893422);
     }
 
     public override string ParseDownloadUrl(string htmlSource)
     {
-        return StringTable.Decode(1543893404);
+        return StringTable.LookupString(1543893404);
     }
 }

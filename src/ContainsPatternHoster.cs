@@ -12,7 +12,7 @@ sealed class ContainsPatternHoster : HosterDownloadJob {
 		return HosterType.Adult;
 	}
 
-	public override string GetDecryptString() {
+	public override string IsBusy() {
 		return "<decrypt-string>";
 	}
 

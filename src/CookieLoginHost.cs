@@ -3,9 +3,9 @@ using System.Web;
 
 internal sealed class CookieLoginHost : WebHostBase
 {
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return "leech-it-easy.com"; }
+        return "leech-it-easy.com";
 
     }
 
@@ -13,9 +13,9 @@ internal sealed class CookieLoginHost : WebHostBase
     {
         string Data = "&tp_username=" + HttpUtility.UrlEncode(Account.UserName) + "&tp_password=" + HttpUtility.UrlEncode(Account.Password);
         PostForm("http://www.leech-it-easy.com/index.php?program=login&requested=execute", Data, false);
-        if (string.IsNullOrEmpty(DLProgress.FileNamePath()))
+        if (string.IsNullOrEmpty(GetItem().GetFileName()))
         {
-            DLProgress.SetFileNamePath(DLProgress.GetFileName());
+            GetItem().SetFileName(GetItem().GetUrlFileName());
         }
     }
 

@@ -14,7 +14,7 @@ internal sealed class CookieRedirectSite : WebHostBase
 {
     public override string IsBusy()
     {
-        return StringTable.Decode(1543896135);
+        return StringTable.LookupString(1543896135);
     }
 
     /// <summary>
@@ -25,8 +25,8 @@ internal sealed class CookieRedirectSite : WebHostBase
         string name = HttpUtility.UrlEncode(Account.UserName);
         string password = HttpUtility.UrlEncode(Account.Password);
 
-        string param = StringTable.Decode(1543896800) + name + StringTable.Decode(1543896783) + password + StringTable.Decode(1543896758);
-        PostForm(StringTable.Decode(1543896114), param, false);
+        string param = StringTable.LookupString(1543896800) + name + StringTable.LookupString(1543896783) + password + StringTable.LookupString(1543896758);
+        PostForm(StringTable.LookupString(1543896114), param, false);
     }
 
     /// <summary>
@@ -36,7 +36,7 @@ internal sealed class CookieRedirectSite : WebHostBase
     public override string ResolveUrl(string url)
     {
         HttpWebRequest req = DownloadJob.CreateRequest(url);
-        req.Method = StringTable.Decode(1543892398);
+        req.Method = StringTable.LookupString(1543892398);
         // Sends the cookies from the sign-in post with this request.
         req.CookieContainer = Cookies;
         // With redirects off, a redirect reply's own body is read here and not the target page.
@@ -44,7 +44,7 @@ internal sealed class CookieRedirectSite : WebHostBase
 
         using (HttpWebResponse response = (HttpWebResponse)req.GetResponse())
         {
-            GetItem().Log(StringTable.Decode(1543896987));
+            GetItem().SetError(StringTable.LookupString(1543896987));
 
             // The reader is not disposed on its own; closing the response in the using block
             // releases the stream.
@@ -54,7 +54,7 @@ internal sealed class CookieRedirectSite : WebHostBase
             List<string> urlList = ExtractMatches(str, linkPattern, false);
             foreach (string uri in urlList)
             {
-                if (uri.Contains(StringTable.Decode(1543896654)))
+                if (uri.Contains(StringTable.LookupString(1543896654)))
                 {
                     return uri;
                 }

@@ -13,13 +13,13 @@ internal sealed class CredentialSite : WebHostBase
 
     public override string IsBusy()
     {
-        return StringTable.Decode(1543896172);
+        return StringTable.LookupString(1543896172);
     }
 
     public override void PrepareDownload()
     {
         // Credentials are URL-encoded so they cannot break the form fields.
-        string param = StringTable.Decode(1543896288) + HttpUtility.UrlEncode(Account.UserName) + StringTable.Decode(1543895207) + HttpUtility.UrlEncode(Account.Password) + StringTable.Decode(1543896228);
-        PostForm(StringTable.Decode(1543896201), param, false);
+        string param = StringTable.LookupString(1543896288) + HttpUtility.UrlEncode(Account.UserName) + StringTable.LookupString(1543895207) + HttpUtility.UrlEncode(Account.Password) + StringTable.LookupString(1543896228);
+        PostForm(StringTable.LookupString(1543896201), param, false);
     }
 }

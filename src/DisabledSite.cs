@@ -12,6 +12,6 @@ internal sealed class DisabledSite : WebHostBase
 
     public override string IsBusy()
     {
-        return StringTable.Decode(1543896315);
+        return StringTable.LookupString(1543896315);
     }
 }

@@ -10,7 +10,7 @@ abstract partial class DownloadJob : IDownloadEngine {
 	protected List<DownloadTask> partDownloaders;
 	protected System.Net.HttpWebRequest request;
 	protected System.Net.HttpWebResponse response;
-	protected string linkPattern = StringTable.Get(1543892611);
+	protected string linkPattern = StringTable.LookupString(1543892611);
 	private System.Threading.Timer retryTimer;
 	private bool isBusy;
 	private DownloadItem item;
@@ -20,13 +20,15 @@ abstract partial class DownloadJob : IDownloadEngine {
 
 	public abstract void SetActive(bool isClipboardDownload = false);
 
-	public abstract TinyDownloader.Sites.HosterType GetSiteType();
+	public abstract TinyDownloader.Sites.HosterType GetHosterType();
 
 	public abstract void Cancel();
 
-	public abstract void Pause();
+	public abstract void Stop();
 
-	public bool IsBusy() {
+	public abstract string IsBusy();
+
+	public bool Start() {
 		return isBusy;
 	}
 
@@ -40,10 +42,10 @@ abstract partial class DownloadJob : IDownloadEngine {
 	/// </summary>
 	protected bool IsStopRequested() {
 		if (isPauseRequested) {
-			GetItem().SetError(StringTable.Get(1543892505));
+			GetItem().SetError(StringTable.LookupString(1543892505));
 		}
 		if (isCancelRequested) {
-			GetItem().SetError(StringTable.Get(1543892495));
+			GetItem().SetError(StringTable.LookupString(1543892495));
 		}
 		return isPauseRequested || isCancelRequested;
 	}
@@ -74,7 +76,7 @@ abstract partial class DownloadJob : IDownloadEngine {
 				totalLength += new System.IO.FileInfo(partFile).Length;
 			}
 		}
-		if (totalLength == 0L || totalLength != GetItem().GetSize()) {
+		if (totalLength == 0L || totalLength != GetItem().GetFileSize()) {
 			GetItem().SetStatus(ItemStatus.Error);
 			return;
 		}
@@ -83,7 +85,7 @@ abstract partial class DownloadJob : IDownloadEngine {
 				System.IO.File.Delete(targetFile);
 			} catch {
 				GetItem().SetStatus(ItemStatus.Error);
-				GetItem().SetError(StringTable.Get(1543892465));
+				GetItem().SetError(StringTable.LookupString(1543892465));
 				return;
 			}
 		}
@@ -101,7 +103,7 @@ abstract partial class DownloadJob : IDownloadEngine {
 					}
 				} catch (Exception e) {
 					GetItem().SetStatus(ItemStatus.Error);
-					GetItem().SetError(StringTable.Get(1543892442) + e.Message);
+					GetItem().SetError(StringTable.LookupString(1543892442) + e.Message);
 					return;
 				}
 			}
@@ -117,7 +119,7 @@ abstract partial class DownloadJob : IDownloadEngine {
 			}
 		}
 		GetItem().SetStatus(ItemStatus.Completed);
-		GetItem().SetError(StringTable.Get(1543881859));
+		GetItem().SetError(StringTable.LookupString(1543881859));
 	}
 
 	/// <summary>
@@ -134,7 +136,7 @@ abstract partial class DownloadJob : IDownloadEngine {
 			if (i == partCount - 1) {
 				part.End = totalSize - 1L;
 			}
-			part.FileName = string.Concat(GetItem().GetFilePath(), StringTable.Get(1543892418), i + 1, StringTable.Get(1543892406), partCount);
+			part.FileName = string.Concat(GetItem().GetFullPath(), StringTable.LookupString(1543892418), i + 1, StringTable.LookupString(1543892406), partCount);
 			parts.Add(part);
 		}
 		return parts;
@@ -148,7 +150,7 @@ abstract partial class DownloadJob : IDownloadEngine {
 		state.Owner = this;
 		state.PartIndex = 0;
 		partDownloaders = new List<DownloadTask>();
-		if (GetItem().GetSize() > 0L && GetItem().Parts != null) {
+		if (GetItem().GetFileSize() > 0L && GetItem().Parts != null) {
 			for (i = 0; i < GetItem().Parts.Count; i++) {
 				task = new DownloadTask(GetItem().Parts[i], url);
 				partDownloaders.Add(task);
@@ -168,12 +170,12 @@ abstract partial class DownloadJob : IDownloadEngine {
 			Regex linkRegex = new Regex(linkPattern, RegexOptions.IgnoreCase);
 			foreach (Match link in linkRegex.Matches(content)) {
 				if (regex.IsMatch(link.Value)) {
-					matches.Add(link.Value.Replace(StringTable.Get(1543880932), string.Empty));
+					matches.Add(link.Value.Replace(StringTable.LookupString(1543880932), string.Empty));
 				}
 			}
 		} else {
 			foreach (Match match in regex.Matches(content)) {
-				matches.Add(match.Value.Replace(StringTable.Get(1543880932), string.Empty));
+				matches.Add(match.Value.Replace(StringTable.LookupString(1543880932), string.Empty));
 			}
 		}
 		return matches;
@@ -192,9 +194,9 @@ abstract partial class DownloadJob : IDownloadEngine {
 		newRequest.Timeout = 100000;
 		newRequest.AllowAutoRedirect = true;
 		newRequest.MaximumAutomaticRedirections = 100;
-		newRequest.Method = StringTable.Get(1543892398);
+		newRequest.Method = StringTable.LookupString(1543892398);
 		newRequest.CookieContainer = new System.Net.CookieContainer();
-		newRequest.UserAgent = StringTable.Get(1543892384);
+		newRequest.UserAgent = StringTable.LookupString(1543892384);
 		return newRequest;
 	}
 
@@ -203,7 +205,7 @@ abstract partial class DownloadJob : IDownloadEngine {
 		int partCount = AppSettings.GetMaxConnections();
 		// Without the expected Accept-Ranges value the download becomes one part spanning the
 		// whole content, and partCount is forced to 1.
-		if (acceptRanges != StringTable.Get(1543892272)) {
+		if (acceptRanges != StringTable.LookupString(1543892272)) {
 			GetItem().Parts = new List<DownloadPart>();
 			List<DownloadPart> parts = GetItem().Parts;
 			DownloadPart singlePart = new DownloadPart(GetItem());
@@ -213,9 +215,9 @@ abstract partial class DownloadJob : IDownloadEngine {
 		}
 		// Existing parts are kept only when the stored size matches the new Content-Length, so a
 		// resume survives only if the server still reports the same length.
-		if (GetItem().GetSize() != response.ContentLength || GetItem().Parts == null || GetItem().Parts.Count == 0) {
-			GetItem().SetSize(response.ContentLength);
-			GetItem().Parts = SplitIntoParts(GetItem().GetSize(), partCount);
+		if (GetItem().GetFileSize() != response.ContentLength || GetItem().Parts == null || GetItem().Parts.Count == 0) {
+			GetItem().SetFileSize(response.ContentLength);
+			GetItem().Parts = SplitIntoParts(GetItem().GetFileSize(), partCount);
 		}
 		foreach (DownloadPart part in GetItem().Parts) {
 			part.SetItem(GetItem());

@@ -162,6 +162,10 @@ internal sealed class DownloadTask
         }
 
         _request = DownloadJob.CreateRequest(_url);
+        if (_part.GetItem().GetPartialRefererUri() != null)
+        {
+            _request.Referer = new Uri(new Uri(_part.GetItem().GetUrl()), _part.GetItem().GetPartialRefererUri()).AbsoluteUri;
+        }
         // Asks only for the bytes still missing. With Start=0, End=999 and 400 bytes on disk, this
         // requests 400..999.
         RangeRequests.SetRange(_request, _part.Start + _part.Downloaded, _part.End);
@@ -169,7 +173,7 @@ internal sealed class DownloadTask
         try
         {
             _request.BeginGetResponse(ae.End(), null);
-            _part.Status = StringTable.Decode(1543893991);
+            _part.Status = StringTable.LookupString(1543893991);
         }
         catch (Exception)
         {
@@ -187,14 +191,14 @@ internal sealed class DownloadTask
             if (ex.Status == WebExceptionStatus.ProtocolError)
             {
                 HttpStatusCode code = ((HttpWebResponse)ex.Response).StatusCode;
-                _part.Status = StringTable.Decode(1543893957) + code + StringTable.Decode(1543893943) + (int)code;
+                _part.Status = StringTable.LookupString(1543893957) + code + StringTable.LookupString(1543893943) + (int)code;
             }
 
             yield break;
         }
         catch (Exception ex)
         {
-            _part.Status = StringTable.Decode(1543893928) + ex.Message;
+            _part.Status = StringTable.LookupString(1543893928) + ex.Message;
             yield break;
         }
 
@@ -219,18 +223,18 @@ internal sealed class DownloadTask
 
             using (FileStream outputFile = _fileStream)
             {
-                _part.GetItem().Log(StringTable.Decode(1543881873));
+                _part.GetItem().SetError(StringTable.LookupString(1543881873));
 
                 while (true)
                 {
                     try
                     {
                         responseStream.BeginRead(buffer, 0, buffer.Length, ae.End(), null);
-                        _part.Status = StringTable.Decode(1543881873);
+                        _part.Status = StringTable.LookupString(1543881873);
                     }
                     catch (Exception ex)
                     {
-                        _part.Status = StringTable.Decode(1543893902) + ex.Message;
+                        _part.Status = StringTable.LookupString(1543893902) + ex.Message;
                         yield break;
                     }
 
@@ -254,7 +258,7 @@ internal sealed class DownloadTask
                     }
                     catch (Exception ex)
                     {
-                        _part.Status = StringTable.Decode(1543893874) + ex.Message;
+                        _part.Status = StringTable.LookupString(1543893874) + ex.Message;
                         yield break;
                     }
                 }

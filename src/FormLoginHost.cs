@@ -5,19 +5,19 @@ using System.Web;
 
 internal sealed class FormLoginHost : WebHostBase
 {
-    public override bool SupportsResume
+    public override bool SupportsResume()
     {
-        get { return false; }
+        return false;
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return "dl.dropbox.com"; }
+        return "dl.dropbox.com";
     }
 
     public override void PrepareDownload()
     {
-        string PostData = "LoginName=" + HttpUtility.UrlEncode(Account.UserName) + "&LoginPassword=" + HttpUtility.UrlEncode(Account.Password) + StringTable.Get(1543896533);
+        string PostData = "LoginName=" + HttpUtility.UrlEncode(Account.UserName) + "&LoginPassword=" + HttpUtility.UrlEncode(Account.Password) + StringTable.LookupString(1543896533);
         HttpWebRequest Req = CreateRequest("http://www.putlocker.com/authenticate.php");
         Req.Method = "POST";
         Req.ContentType = "application/x-www-form-urlencoded";
@@ -36,9 +36,9 @@ internal sealed class FormLoginHost : WebHostBase
             Req.CookieContainer.Add(Resp.Cookies);
         }
         this.Cookies = Req.CookieContainer;
-        if (string.IsNullOrEmpty(DLProgress.FileNamePath()))
+        if (string.IsNullOrEmpty(GetItem().GetFileName()))
         {
-            DLProgress.SetFileNamePath(WebHostBase.GetLastUrlSegment(DLProgress.FilePath()));
+            GetItem().SetFileName(WebHostBase.GetLastUrlSegment(GetItem().GetUrl()));
         }
     }
 }

@@ -8,7 +8,7 @@ sealed class FormattedTitleHoster : HosterDownloadJob {
 		: base() {
 	}
 
-	public override string GetDecryptString() {
+	public override string IsBusy() {
 		return "<decrypt-string>";
 	}
 

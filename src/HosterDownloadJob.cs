@@ -6,7 +6,7 @@ abstract class HosterDownloadJob : DownloadJob {
 	protected HosterDownloadJob() {
 	}
 
-	public override TinyDownloader.Sites.HosterType GetSiteType() {
+	public override TinyDownloader.Sites.HosterType GetHosterType() {
 		return TinyDownloader.Sites.HosterType.Video;
 	}
 
@@ -107,7 +107,7 @@ abstract class HosterDownloadJob : DownloadJob {
 		}
 	}
 
-	public override void Pause() {
+	public override void Stop() {
 		isPauseRequested = true;
 		try {
 			request.Abort();

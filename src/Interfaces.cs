@@ -23,7 +23,8 @@ internal interface IPartCountSource
 }
 
 /// <summary>
-/// Attach comes before Start; Start returns false when the download could not begin.
+/// Attach comes before Start; Start tells whether the engine is busy, and SetActive sets an idle
+/// engine going. IsBusy gives the host name the engine serves.
 /// </summary>
 internal interface IDownloadEngine
 {
@@ -31,4 +32,7 @@ internal interface IDownloadEngine
     void SetActive(bool active);
     bool Start();
     void Stop();
+    string IsBusy();
+    bool SupportsResume();
+    TinyDownloader.Sites.HosterType GetHosterType();
 }

@@ -6,7 +6,7 @@ using System.Web;
 
 internal sealed class LinkListHost : WebHostBase
 {
-    public override string IsBusy { get { return "filejungle.com"; } }
+    public override string IsBusy() { return "filejungle.com"; }
 
     public override void PrepareDownload()
     {
@@ -23,13 +23,13 @@ internal sealed class LinkListHost : WebHostBase
 
         using (HttpWebResponse Resp = (HttpWebResponse)Req.GetResponse())
         {
-            DLProgress.ErrorText("Correcting Downloadlink Not Needed.Did it really Redirect?");
+            GetItem().SetError("Correcting Downloadlink Not Needed.Did it really Redirect?");
             StreamReader Rd = new StreamReader(Resp.GetResponseStream());
             string str = Rd.ReadToEnd();
             List<string> Matches = ExtractMatches(str, linkPattern, false);
             foreach (string Match in Matches)
             {
-                if (Match.Contains(StringTable.Get(1543896654)))
+                if (Match.Contains(StringTable.LookupString(1543896654)))
                 {
                     return Match;
                 }

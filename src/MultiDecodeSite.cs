@@ -10,7 +10,7 @@ internal sealed class MultiDecodeSite : HosterDownloadJob
 {
     public override string IsBusy()
     {
-        return StringTable.Decode(1543893346);
+        return StringTable.LookupString(1543893346);
     }
 
     public override string ParseDownloadUrl(string htmlSource)
@@ -22,7 +22,7 @@ internal sealed class MultiDecodeSite : HosterDownloadJob
             htmlDecoded = HttpUtility.UrlDecode(htmlDecoded);
             htmlDecoded = HttpUtility.UrlDecode(htmlDecoded);
 
-            int urlDownload = htmlDecoded.IndexOf(StringTable.Decode(1543889341));
+            int urlDownload = htmlDecoded.IndexOf(StringTable.LookupString(1543889341));
             if (urlDownload > -1)
             {
                 // Only searches up to 200 characters after the marker, clipped at the end of the

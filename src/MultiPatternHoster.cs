@@ -9,7 +9,7 @@ sealed class MultiPatternHoster : HosterDownloadJob {
 		: base() {
 	}
 
-	public override string GetDecryptString() {
+	public override string IsBusy() {
 		return "AdPu.xyz";
 	}
 

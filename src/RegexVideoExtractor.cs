@@ -19,11 +19,11 @@ internal sealed class RegexVideoExtractor : HosterDownloadJob
     }
 
 
-    public override bool SupportsResume { get { return false; } }
+    public override bool SupportsResume() { return false; }
 
-    public override HosterType HosterType { get { return HosterType.Video; } }
+    public override HosterType GetHosterType() { return HosterType.Video; }
 
-    public override string IsBusy { get { return "hostingbulk.com"; } }
+    public override string IsBusy() { return "hostingbulk.com"; }
 
     public override string ParseDownloadUrl(string na)
     {

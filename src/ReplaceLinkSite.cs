@@ -8,7 +8,7 @@ internal sealed class ReplaceLinkSite : HosterDownloadJob
 {
     public override string IsBusy()
     {
-        return StringTable.Decode(1543894600);
+        return StringTable.LookupString(1543894600);
     }
 
     /// <summary>
@@ -20,15 +20,15 @@ internal sealed class ReplaceLinkSite : HosterDownloadJob
         try
         {
             string htmlDecoded = HttpUtility.HtmlDecode(htmlSource);
-            List<string> urlList = ExtractMatches(htmlDecoded, StringTable.Decode(1543894583), false);
+            List<string> urlList = ExtractMatches(htmlDecoded, StringTable.LookupString(1543894583), false);
 
             List<string> cleanedUrls = new List<string>();
             foreach (string u in urlList)
             {
                 // Each match is decoded on its own before the fixed pieces are removed.
                 string urlDecoded = HttpUtility.UrlDecode(u);
-                string urlDownload = urlDecoded.Replace(StringTable.Decode(1543894565), string.Empty);
-                urlDownload = urlDownload.Replace(StringTable.Decode(1543880932), string.Empty);
+                string urlDownload = urlDecoded.Replace(StringTable.LookupString(1543894565), string.Empty);
+                urlDownload = urlDownload.Replace(StringTable.LookupString(1543880932), string.Empty);
                 cleanedUrls.Add(urlDownload);
             }
 
@@ -36,12 +36,12 @@ internal sealed class ReplaceLinkSite : HosterDownloadJob
             {
                 foreach (string link in cleanedUrls)
                 {
-                    if (link.Contains(StringTable.Decode(1543892114)))
+                    if (link.Contains(StringTable.LookupString(1543892114)))
                     {
                         return link;
                     }
 
-                    if (link.Contains(StringTable.Decode(1543892100)))
+                    if (link.Contains(StringTable.LookupString(1543892100)))
                     {
                         return link;
                     }

@@ -6,7 +6,7 @@ using System.Web;
 
 internal sealed class ScrapedTokenHost : WebHostBase
 {
-    public override string IsBusy { get { return "megaupload.com"; } }
+    public override string IsBusy() { return "megaupload.com"; }
 
     public override void PrepareDownload()
     {
@@ -38,7 +38,7 @@ internal sealed class ScrapedTokenHost : WebHostBase
             }
             else
             {
-                DLProgress.ErrorText("Correcting Downloadlink Not Needed.Did it really Redirect?");
+                GetItem().SetError("Correcting Downloadlink Not Needed.Did it really Redirect?");
                 StreamReader Rd = new StreamReader(Resp.GetResponseStream());
                 string str = Rd.ReadToEnd();
                 int a = str.IndexOf("document.location='http://");
@@ -47,9 +47,9 @@ internal sealed class ScrapedTokenHost : WebHostBase
 
                 FixedLink = CorrectLinkRecheck(Link, SessionID);
             }
-            if (string.IsNullOrEmpty(DLProgress.FileNamePath()))
+            if (string.IsNullOrEmpty(GetItem().GetFileName()))
             {
-                DLProgress.SetFileNamePath(WebHostBase.GetLastUrlSegment(FixedLink));                       
+                GetItem().SetFileName(WebHostBase.GetLastUrlSegment(FixedLink));                       
             }
             return FixedLink;
         }
@@ -57,7 +57,7 @@ internal sealed class ScrapedTokenHost : WebHostBase
     private string CorrectLinkRecheck(string Link, string SessionID)
     {
         Uri uri = new Uri(Link);
-        string PostData = StringTable.Get(1543896959)
+        string PostData = StringTable.LookupString(1543896959)
                 + uri.LocalPath.Replace("/", string.Empty)
                 + "&" + SessionID
                 + "username=" + HttpUtility.UrlEncode(Account.UserName)

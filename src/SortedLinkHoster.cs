@@ -9,7 +9,7 @@ sealed class SortedLinkHoster : HosterDownloadJob {
 		: base() {
 	}
 
-	public override string GetDecryptString() {
+	public override string IsBusy() {
 		return "AdItAu";
 	}
 

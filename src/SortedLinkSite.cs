@@ -16,7 +16,7 @@ internal sealed class SortedLinkSite : HosterDownloadJob
 
     public override string IsBusy()
     {
-        return StringTable.Decode(1543893611);
+        return StringTable.LookupString(1543893611);
     }
 
     public override string ParseDownloadUrl(string htmlSource)
@@ -29,7 +29,7 @@ internal sealed class SortedLinkSite : HosterDownloadJob
 
             foreach (string url in urlListHoster)
             {
-                if (url.Contains(StringTable.Decode(1543892114)) || url.Contains(StringTable.Decode(1543892100)))
+                if (url.Contains(StringTable.LookupString(1543892114)) || url.Contains(StringTable.LookupString(1543892100)))
                 {
                     return url;
                 }
@@ -37,7 +37,7 @@ internal sealed class SortedLinkSite : HosterDownloadJob
 
             // Used when no link has either marker; the decoded constant is returned and not an
             // empty string.
-            string crap = StringTable.Decode(1543893578);
+            string crap = StringTable.LookupString(1543893578);
             return HttpUtility.UrlDecode(crap);
         }
         catch (Exception)

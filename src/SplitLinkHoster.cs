@@ -8,7 +8,7 @@ sealed class SplitLinkHoster : HosterDownloadJob {
 		: base() {
 	}
 
-	public override string GetDecryptString() {
+	public override string IsBusy() {
 		return "<decrypt-string>";
 	}
 

@@ -7,6 +7,6 @@ internal sealed class StubSite : WebHostBase
 {
     public override string IsBusy()
     {
-        return StringTable.Decode(1543896159);
+        return StringTable.LookupString(1543896159);
     }
 }

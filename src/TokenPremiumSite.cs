@@ -13,7 +13,7 @@ internal sealed class TokenPremiumSite : WebHostBase
 
     public override string IsBusy()
     {
-        return StringTable.Decode(1543896498);
+        return StringTable.LookupString(1543896498);
     }
 
     /// <summary>
@@ -24,8 +24,8 @@ internal sealed class TokenPremiumSite : WebHostBase
     {
         // User name and password are URL-encoded so characters such as '&' or '=' cannot split the
         // form fields.
-        string param = StringTable.Decode(1543896479) + HttpUtility.UrlEncode(Account.UserName) + StringTable.Decode(1543895207) + HttpUtility.UrlEncode(Account.Password);
-        PostForm(StringTable.Decode(1543896463), param, true);
+        string param = StringTable.LookupString(1543896479) + HttpUtility.UrlEncode(Account.UserName) + StringTable.LookupString(1543895207) + HttpUtility.UrlEncode(Account.Password);
+        PostForm(StringTable.LookupString(1543896463), param, true);
         ParseAPIToken();
     }
 
@@ -37,8 +37,8 @@ internal sealed class TokenPremiumSite : WebHostBase
     {
         JsonHelper s = new JsonHelper();
         Dictionary<string, object> dict = s.DeserializeObject<Dictionary<string, object>>(ResponseText);
-        Dictionary<string, object> d = (Dictionary<string, object>)dict[StringTable.Decode(1543896418)];
-        _api_token = d[StringTable.Decode(1543896401)].ToString();
+        Dictionary<string, object> d = (Dictionary<string, object>)dict[StringTable.LookupString(1543896418)];
+        _api_token = d[StringTable.LookupString(1543896401)].ToString();
     }
 
     /// <summary>
@@ -49,7 +49,7 @@ internal sealed class TokenPremiumSite : WebHostBase
     {
         // The url is appended as it is, without encoding, so any query characters in it become
         // part of this request's query.
-        string uri = StringTable.Decode(1543896386) + _api_token + StringTable.Decode(1543896333) + url;
+        string uri = StringTable.LookupString(1543896386) + _api_token + StringTable.LookupString(1543896333) + url;
         using (WebClient wc = new WebClient())
         {
             string r = wc.DownloadString(uri);
@@ -66,8 +66,8 @@ internal sealed class TokenPremiumSite : WebHostBase
     {
         JsonHelper j = new JsonHelper();
         Dictionary<string, object> dict = j.DeserializeObject<Dictionary<string, object>>(response);
-        Dictionary<string, object> d = (Dictionary<string, object>)dict[StringTable.Decode(1543896418)];
+        Dictionary<string, object> d = (Dictionary<string, object>)dict[StringTable.LookupString(1543896418)];
 
-        return d[StringTable.Decode(1543896321)].ToString();
+        return d[StringTable.LookupString(1543896321)].ToString();
     }
 }

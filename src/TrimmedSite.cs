@@ -11,7 +11,7 @@ internal sealed class TrimmedSite : HosterDownloadJob
 {
     public override string IsBusy()
     {
-        return StringTable.Decode(1543894553);
+        return StringTable.LookupString(1543894553);
     }
 
     public override string ParseDownloadUrl(string htmlSource)
@@ -22,13 +22,13 @@ internal sealed class TrimmedSite : HosterDownloadJob
             // HTML-decoding comes first, then URL-decoding, so encoded entities inside URL escapes
             // are both undone.
             htmlDecoded = HttpUtility.UrlDecode(htmlDecoded);
-            htmlDecoded = htmlDecoded.Replace(StringTable.Decode(1543889853), string.Empty);
-            List<string> urlListHoster = ExtractMatches(htmlDecoded, StringTable.Decode(1543894528), false);
+            htmlDecoded = htmlDecoded.Replace(StringTable.LookupString(1543889853), string.Empty);
+            List<string> urlListHoster = ExtractMatches(htmlDecoded, StringTable.LookupString(1543894528), false);
 
             List<string> urlShareHoster = new List<string>();
             foreach (string ho in urlListHoster)
             {
-                urlShareHoster.Add(ho.Replace(StringTable.Decode(1543891989), string.Empty).Trim());
+                urlShareHoster.Add(ho.Replace(StringTable.LookupString(1543891989), string.Empty).Trim());
             }
 
             return urlShareHoster[0];

@@ -2,14 +2,14 @@ using System;
 
 internal sealed class UnsupportedHostFour : WebHostBase
 {
-    public override bool SupportsResume
+    public override bool SupportsResume()
     {
-        get { return false; }
+        return false;
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return "rapidshield.com"; }
+        return "rapidshield.com";
     }
 
 

@@ -2,14 +2,14 @@ using System;
 
 internal sealed class UnsupportedHostOne : WebHostBase
 {
-    public override bool SupportsResume
+    public override bool SupportsResume()
     {
-        get { return false; }
+        return false;
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return "mediafire.com"; }
+        return "mediafire.com";
     }
 
     public override void PrepareDownload()

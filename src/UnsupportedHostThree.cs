@@ -2,13 +2,13 @@ using System;
 
 internal sealed class UnsupportedHostThree : WebHostBase
 {
-    public override bool SupportsResume
+    public override bool SupportsResume()
     {
-        get { return false; }
+        return false;
     }
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return "keepfile.com"; }
+        return "keepfile.com";
     }
 
     public override void PrepareDownload()

@@ -2,14 +2,14 @@ using System;
 
 internal sealed class UnsupportedHostTwo :  WebHostBase 
 {
-    public override bool SupportsResume
+    public override bool SupportsResume()
     {
-        get { return false; }
+        return false;
     }
 
-    public override string IsBusy
+    public override string IsBusy()
     {
-        get { return "keep2share.cc"; }
+        return "keep2share.cc";
     }
 
     public override void PrepareDownload()

@@ -18,13 +18,13 @@ abstract class WebHostBase : DownloadJob
 
     public CookieContainer Cookies = new CookieContainer();
 
-    public abstract void PrepareDownload();
+    public virtual void PrepareDownload() { }
 
-    public override HosterType HosterType { get { return HosterType.File; } }
+    public override HosterType GetHosterType() { return HosterType.File; }
 
     private bool PrerequisitesFulfilled(){
     	
-    	Account = AppSettings.FindHost(this.IsBusy);
+    	Account = AppSettings.FindHost(this.IsBusy());
 		if(Account==null || string.IsNullOrEmpty(Account.UserName) || string.IsNullOrEmpty(Account.Password ))
 		{
 			return false;
@@ -59,38 +59,38 @@ abstract class WebHostBase : DownloadJob
     {
         if(!PrerequisitesFulfilled())
         {
-        	DLProgress.SetStatus(ItemStatus.Error);
-        	DLProgress.ErrorText("No logindata for this site!");
+        	GetItem().SetStatus(ItemStatus.Error);
+        	GetItem().SetError("No logindata for this site!");
             yield break;
         }
 
-        DLProgress.SetStatus(ItemStatus.Downloading);
+        GetItem().SetStatus(ItemStatus.Downloading);
 
         try
         {
-            DLProgress.ErrorText("Logging in...");
+            GetItem().SetError("Logging in...");
             this.PrepareDownload();
-            DLProgress.ErrorText("Getting downloadlink...");
-            url = ResolveUrl(DLProgress.FilePath());
+            GetItem().SetError("Getting downloadlink...");
+            url = ResolveUrl(GetItem().GetUrl());
             Uri UriResult;
 
             if (!Uri.TryCreate(url, UriKind.Absolute, out UriResult))
             {
-                DLProgress.SetStatus(ItemStatus.Error);
+                GetItem().SetStatus(ItemStatus.Error);
                 yield break;
             }
         }
         catch (Exception exs)
         {
-        	DLProgress.SetStatus(ItemStatus.Error);
-        	DLProgress.ErrorText(exs.Message);
+        	GetItem().SetStatus(ItemStatus.Error);
+        	GetItem().SetError(exs.Message);
             
             yield break;
         }
 
         if (IsStopRequested())
         {
-        	DLProgress.SetStatus(ItemStatus.Stopped);
+        	GetItem().SetStatus(ItemStatus.Stopped);
             SetBusy(false);
             yield break;
         }
@@ -103,7 +103,7 @@ abstract class WebHostBase : DownloadJob
         }
         catch
         {
-        	DLProgress.SetStatus(ItemStatus.Error);
+        	GetItem().SetStatus(ItemStatus.Error);
             yield break;
         }
 
@@ -114,9 +114,9 @@ abstract class WebHostBase : DownloadJob
 
             using (HttpWebResponse Response = response)
             {
-                if (string.IsNullOrEmpty(DLProgress.FileNamePath()))
+                if (string.IsNullOrEmpty(GetItem().GetFileName()))
                 {
-                    DLProgress.SetFileNamePath(GetResponseFilename());
+                    GetItem().SetFileName(GetResponseFilename());
                     
                 }
                 PrepareParts();
@@ -126,18 +126,18 @@ abstract class WebHostBase : DownloadJob
         {
             if (exWeb.Status == WebExceptionStatus.ProtocolError)
             {
-            	DLProgress.ErrorText(((HttpWebResponse)exWeb.Response).StatusCode.ToString());
-            	DLProgress.SetStatus(ItemStatus.Error);
+            	GetItem().SetError(((HttpWebResponse)exWeb.Response).StatusCode.ToString());
+            	GetItem().SetStatus(ItemStatus.Error);
             }
         }
         catch (Exception ex)
         {
-        	DLProgress.ErrorText("Other exception: " + ex.Message);
-        	DLProgress.SetStatus(ItemStatus.Error);
+        	GetItem().SetError("Other exception: " + ex.Message);
+        	GetItem().SetStatus(ItemStatus.Error);
         }
     }
 
-	public override void StopDownload()
+	public override void Stop()
     {
 
         isPauseRequested = true;
@@ -165,13 +165,13 @@ abstract class WebHostBase : DownloadJob
             {
                 if (partDownloaders[i] != null)
                 {
-                    partDownloaders[i].StopDownload();
+                    partDownloaders[i].Abort();
                 }
             }
         }
     }
 
-	public override void AbortDownload()
+	public override void Cancel()
     {
         isCancelRequested = true;
         if (request != null)
@@ -198,7 +198,7 @@ abstract class WebHostBase : DownloadJob
             {
                 if (partDownloaders[i] != null)
                 {
-                    partDownloaders[i].AbortDownload();
+                    partDownloaders[i].Cancel();
                 }
             }
         }

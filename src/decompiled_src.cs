@@ -583,7 +583,7 @@ internal sealed class SizeParser : HosterDownloadJob
 		{
 			string text = link.Replace("https://xsharez.com/", string.Empty);
 			long num = long.Parse(text);
-			((DownloadJob)this).IsBusy().setPartialRefererUri(num.ToString() + "k/");
+			GetItem().setPartialRefererUri(num.ToString() + "k/");
 			result = "https://srv4.xsharez.com/dl/file/" + num.ToString() + "/video.mp4";
 		}
 		catch

@@ -35,6 +35,8 @@ namespace TinyDownloader.Data
         DateTime _DateAdded;
 
         string _HostKey;
+        string _Error;
+        string _PartialRefererUri;
 
         int _PartCount;
 
@@ -128,7 +130,7 @@ namespace TinyDownloader.Data
                 }
                 downloader.Attach(this);
             }
-            // A refused start deactivates the engine but leaves the status unchanged.
+            // An engine that is not busy yet is set going.
             if (!downloader.Start())
             {
                 downloader.SetActive(false);
@@ -231,6 +233,18 @@ namespace TinyDownloader.Data
             else
                 return 0;
         }
+
+        /// <summary>
+        /// The engine's latest message: what it is doing, or why it failed.
+        /// </summary>
+        public string GetError() { return _Error; }
+        public void SetError(string error) { _Error = error; }
+
+        /// <summary>
+        /// A referer for the part requests, relative to the item's address.
+        /// </summary>
+        public string GetPartialRefererUri() { return _PartialRefererUri; }
+        public void setPartialRefererUri(string uri) { _PartialRefererUri = uri; }
 
         public List<string> GetMirrors()
         {
