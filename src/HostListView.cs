@@ -1,0 +1,54 @@
+using System;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+
+/// <summary>
+/// A ListView whose groups can take states that Windows Forms does not offer, such as collapsible.
+/// </summary>
+internal sealed class HostListView : ListView
+{
+    private const int LVM_SETGROUPINFO = 0x1000 + 147;
+
+    /// <summary>
+    /// Sets the state of one group through LVM_SETGROUPINFO, which takes the group's id.
+    /// </summary>
+    public void acm(ListViewGroup group, ListLayout state)
+    {
+        // Windows Forms keeps the id of a group internal.
+        int id = (int)typeof(ListViewGroup).GetProperty("ID", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(group, null);
+        NativeWideInfo info = new NativeWideInfo();
+        info.Size = Marshal.SizeOf(typeof(NativeWideInfo));
+        info.Timestamp = NativeTimestamp.State;
+        info.Depth = (int)state;
+        info.Flags = state;
+        IntPtr buffer = Marshal.AllocHGlobal(info.Size);
+        try
+        {
+            Marshal.StructureToPtr(info, buffer, false);
+            NativeMethods.SendMessage(this.Handle, LVM_SETGROUPINFO, (IntPtr)id, buffer);
+        }
+        finally
+        {
+            Marshal.FreeHGlobal(buffer);
+        }
+    }
+}
+
+/// <summary>
+/// The group state flags of LVGROUP (LVGS_*).
+/// </summary>
+[Flags]
+public enum ListLayout
+{
+    Collapsible = 0x8
+}
+
+/// <summary>
+/// The mask flags of LVGROUP (LVGF_*), which say what fields are set.
+/// </summary>
+[Flags]
+public enum NativeTimestamp
+{
+    State = 0x4
+}
