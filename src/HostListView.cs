@@ -17,6 +17,7 @@ internal sealed class HostListView : ListView
     {
         // Windows Forms keeps the id of a group internal.
         int id = (int)typeof(ListViewGroup).GetProperty("ID", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(group, null);
+        // In LVGROUP terms: cbSize, mask, stateMask and state.
         NativeWideInfo info = new NativeWideInfo();
         info.Size = Marshal.SizeOf(typeof(NativeWideInfo));
         info.Timestamp = NativeTimestamp.State;

@@ -19,7 +19,7 @@ namespace Wintellect.Threading.AsyncProgModel
         private readonly Queue<IAsyncResult> finished = new Queue<IAsyncResult>();
         private IEnumerator<int> steps;
         private AsyncCallback onCompleted;
-        private object state;
+        private AsyncResult result;
         private int awaited;
         private bool waiting;
 
@@ -33,8 +33,7 @@ namespace Wintellect.Threading.AsyncProgModel
         {
             steps = enumerator;
             onCompleted = callback;
-            this.state = state;
-            AsyncResult result = new AsyncResult(state);
+            result = new AsyncResult(state);
             Resume();
             return result;
         }
@@ -52,12 +51,12 @@ namespace Wintellect.Threading.AsyncProgModel
             }
         }
 
-        private void OnOperationFinished(IAsyncResult result)
+        private void OnOperationFinished(IAsyncResult operation)
         {
             bool resume = false;
             lock (sync)
             {
-                finished.Enqueue(result);
+                finished.Enqueue(operation);
                 if (waiting && finished.Count >= awaited)
                 {
                     waiting = false;
@@ -91,7 +90,7 @@ namespace Wintellect.Threading.AsyncProgModel
                     steps.Dispose();
                     if (onCompleted != null)
                     {
-                        onCompleted(new AsyncResult(state));
+                        onCompleted(result);
                     }
                     return;
                 }
