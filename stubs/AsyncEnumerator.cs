@@ -20,7 +20,6 @@ namespace Wintellect.Threading.AsyncProgModel
         private IEnumerator<int> steps;
         private AsyncCallback onCompleted;
         private AsyncResult result;
-        private int awaited;
         private bool waiting;
 
         /// <summary>
@@ -57,7 +56,7 @@ namespace Wintellect.Threading.AsyncProgModel
             lock (sync)
             {
                 finished.Enqueue(operation);
-                if (waiting && finished.Count >= awaited)
+                if (waiting && finished.Count >= steps.Current)
                 {
                     waiting = false;
                     resume = true;
@@ -100,7 +99,6 @@ namespace Wintellect.Threading.AsyncProgModel
                     // at once.
                     if (finished.Count < steps.Current)
                     {
-                        awaited = steps.Current;
                         waiting = true;
                         return;
                     }
