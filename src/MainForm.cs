@@ -15,6 +15,7 @@ sealed class MainForm : Form
     private Button btnStop;
     private Button btnReset;
     private Button btnSettings;
+    private Button btnHttpTest;
     private Button btnUpdates;
     private BlockBar blockBar;
     private Timer timer;
@@ -42,6 +43,7 @@ sealed class MainForm : Form
         this.btnStop = new Button();
         this.btnReset = new Button();
         this.btnSettings = new Button();
+        this.btnHttpTest = new Button();
         this.btnUpdates = new Button();
         this.blockBar = new BlockBar();
         this.timer = new Timer(this.components);
@@ -86,6 +88,11 @@ sealed class MainForm : Form
         this.btnSettings.Size = new System.Drawing.Size(110, 26);
         this.btnSettings.Text = "Settings...";
         this.btnSettings.Click += new EventHandler(this.OpenSettings);
+        this.btnHttpTest.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+        this.btnHttpTest.Location = new System.Drawing.Point(314, 376);
+        this.btnHttpTest.Size = new System.Drawing.Size(110, 26);
+        this.btnHttpTest.Text = "HTTP test...";
+        this.btnHttpTest.Click += new EventHandler(this.OpenHttpTest);
         this.btnUpdates.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
         this.btnUpdates.Location = new System.Drawing.Point(546, 376);
         this.btnUpdates.Size = new System.Drawing.Size(142, 26);
@@ -106,6 +113,7 @@ sealed class MainForm : Form
         this.Controls.Add(this.btnStart);
         this.Controls.Add(this.btnStop);
         this.Controls.Add(this.btnReset);
+        this.Controls.Add(this.btnHttpTest);
         this.Controls.Add(this.btnSettings);
         this.Controls.Add(this.btnUpdates);
         this.Text = Application.ProductName;
@@ -163,6 +171,14 @@ sealed class MainForm : Form
         using (SettingsForm settings = new SettingsForm())
         {
             settings.ShowDialog(this);
+        }
+    }
+
+    private void OpenHttpTest(object sender, EventArgs e)
+    {
+        using (HttpTestForm httpTest = new HttpTestForm())
+        {
+            httpTest.ShowDialog(this);
         }
     }
 

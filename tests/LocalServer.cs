@@ -1,16 +1,20 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
 /// <summary>
-/// An HTTP server on 127.0.0.1 that answers every request with the same body, until disposed.
+/// An HTTP server on 127.0.0.1 that answers every request with the same body and a cookie, until disposed;
+/// it keeps the body of the last request.
 /// </summary>
 sealed class LocalServer : IDisposable
 {
     private readonly HttpListener listener = new HttpListener();
 
     public readonly string Url;
+
+    public string Received;
 
     public LocalServer(byte[] body)
     {
@@ -27,6 +31,8 @@ sealed class LocalServer : IDisposable
                 while (true)
                 {
                     HttpListenerContext context = this.listener.GetContext();
+                    this.Received = new StreamReader(context.Request.InputStream).ReadToEnd();
+                    context.Response.SetCookie(new Cookie("session", "42"));
                     context.Response.ContentLength64 = body.Length;
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
