@@ -204,12 +204,13 @@ abstract partial class DownloadJob : IDownloadEngine {
 		string acceptRanges = response.Headers[System.Net.HttpResponseHeader.AcceptRanges];
 		int partCount = AppSettings.GetMaxConnections();
 		// Without the expected Accept-Ranges value the download becomes one part spanning the
-		// whole content, and partCount is forced to 1.
+		// whole content, named as SplitIntoParts names it, and partCount is forced to 1.
 		if (acceptRanges != StringTable.LookupString(1543892272)) {
 			GetItem().Parts = new List<DownloadPart>();
 			List<DownloadPart> parts = GetItem().Parts;
 			DownloadPart singlePart = new DownloadPart(GetItem());
 			singlePart.End = response.ContentLength - 1L;
+			singlePart.FileName = string.Concat(GetItem().GetFullPath(), StringTable.LookupString(1543892418), 1, StringTable.LookupString(1543892406), 1);
 			parts.Add(singlePart);
 			partCount = 1;
 		}

@@ -192,6 +192,7 @@ internal sealed class DownloadTask
             {
                 HttpStatusCode code = ((HttpWebResponse)ex.Response).StatusCode;
                 _part.Status = StringTable.LookupString(1543893957) + code + StringTable.LookupString(1543893943) + (int)code;
+                ex.Response.Close();
             }
 
             yield break;
@@ -204,9 +205,10 @@ internal sealed class DownloadTask
 
         // The server must send exactly the remaining byte count. With Start=0, End=999 and
         // Downloaded=400 that is 600; any other length, such as a full-file reply that ignores the
-        // range, is refused and retried.
+        // range, is refused, closed and retried.
         if (IsStopRequested() || _part.End - _part.Start + 1L - _part.Downloaded != _response.ContentLength)
         {
+            _response.Close();
             yield break;
         }
 

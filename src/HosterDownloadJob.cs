@@ -26,9 +26,9 @@ abstract class HosterDownloadJob : DownloadJob {
 					for (int i = 0; i < response.Headers.Count; i++) {
 						headers += Environment.NewLine + String.Format("{0}: {1}", response.Headers.Keys[i], response.Headers[i]);
 					}
-					// The body is read only when no header contains "text/", so a plain text or
-					// HTML page returns empty.
-					if (!headers.ToLower().Contains("text/")) {
+					// The body is read only when a header contains "text/", so a plain text or
+					// HTML page is returned and a binary file is not.
+					if (headers.ToLower().Contains("text/")) {
 						string text = string.Empty;
 						System.Collections.Generic.List<string> data = new System.Collections.Generic.List<string>();
 						using (System.IO.Stream stream = response.GetResponseStream()) {
@@ -148,6 +148,7 @@ abstract class HosterDownloadJob : DownloadJob {
 		} catch (System.Net.WebException we) {
 			if (we.Status == System.Net.WebExceptionStatus.ProtocolError) {
 				GetItem().SetError(((System.Net.HttpWebResponse)we.Response).StatusCode.ToString());
+				we.Response.Close();
 			}
 			GetItem().SetStatus(TinyDownloader.Data.ItemStatus.Error);
 			yield break;
@@ -156,9 +157,10 @@ abstract class HosterDownloadJob : DownloadJob {
 			GetItem().SetStatus(TinyDownloader.Data.ItemStatus.Error);
 			yield break;
 		}
-		// Each 16 KB chunk is decoded separately as UTF-8, so a multi-byte character split across
-		// reads decodes incorrectly.
+		// The 16 KB chunks are decoded as UTF-8 by one decoder, which keeps a multi-byte character
+		// split across reads until its last byte arrives.
 		byte[] buffer = new byte[16384];
+		System.Text.Decoder decoder = System.Text.Encoding.UTF8.GetDecoder();
 		System.Text.StringBuilder responseBuilder = new System.Text.StringBuilder();
 		using (System.Net.HttpWebResponse lastResponse = this.response) {
 			System.IO.Stream responseStream = response.GetResponseStream();
@@ -176,7 +178,8 @@ abstract class HosterDownloadJob : DownloadJob {
 					GetItem().SetError("Reading YouTube response...");
 					bytesRead = responseStream.EndRead(ae.DequeueAsyncResult());
 					if (bytesRead > 0) {
-						responseBuilder.Append(System.Text.Encoding.UTF8.GetString(buffer, 0, bytesRead));
+						char[] chars = new char[decoder.GetCharCount(buffer, 0, bytesRead)];
+						responseBuilder.Append(chars, 0, decoder.GetChars(buffer, 0, bytesRead, chars, 0));
 					} else {
 						break;
 					}
@@ -241,12 +244,15 @@ abstract class HosterDownloadJob : DownloadJob {
 				PrepareParts();
 			}
 		} catch (System.Net.WebException we) {
-			// Other web errors leave the status unchanged, so RunJob will go on to start the
-			// parts.
+			// Any web error marks the item as an error, so RunJob retries instead of starting
+			// parts that were never prepared.
 			if (we.Status == System.Net.WebExceptionStatus.ProtocolError) {
 				GetItem().SetError(((System.Net.HttpWebResponse)we.Response).StatusCode.ToString());
-				GetItem().SetStatus(TinyDownloader.Data.ItemStatus.Error);
+				we.Response.Close();
+			} else {
+				GetItem().SetError(we.Message);
 			}
+			GetItem().SetStatus(TinyDownloader.Data.ItemStatus.Error);
 			yield break;
 		} catch (Exception e) {
 			GetItem().SetError("Error while response processing... " + e.Message);

@@ -127,8 +127,13 @@ abstract class WebHostBase : DownloadJob
             if (exWeb.Status == WebExceptionStatus.ProtocolError)
             {
             	GetItem().SetError(((HttpWebResponse)exWeb.Response).StatusCode.ToString());
-            	GetItem().SetStatus(ItemStatus.Error);
+            	exWeb.Response.Close();
             }
+            else
+            {
+            	GetItem().SetError(exWeb.Message);
+            }
+            GetItem().SetStatus(ItemStatus.Error);
         }
         catch (Exception ex)
         {
@@ -294,6 +299,7 @@ abstract class WebHostBase : DownloadJob
         Req.Method = "GET";
         Req.ContentType = "application/x-www-form-urlencoded";
         Req.AllowAutoRedirect = false;
+        Req.CookieContainer = this.Cookies;
 
         using (HttpWebResponse Resp = ((HttpWebResponse)Req.GetResponse()))
         {

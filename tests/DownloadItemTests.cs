@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using TinyDownloader.Data;
 using Xunit;
@@ -57,12 +58,32 @@ public class DownloadItemTests : IDisposable
         Assert.Equal(ItemStatus.Stopped, running.GetStatus());
     }
 
+    private sealed class RecordingEngine : IDownloadEngine
+    {
+        public bool Stopped;
+        public void Attach(DownloadItem item) { }
+        public void SetActive(bool active) { }
+        public bool Start() { return true; }
+        public void Stop() { this.Stopped = true; }
+        public string IsBusy() { return null; }
+        public bool SupportsResume() { return true; }
+        public TinyDownloader.Sites.HosterType GetHosterType() { return TinyDownloader.Sites.HosterType.File; }
+    }
+
     [Fact]
-    public void ResetDeletesTheFile()
+    public void ResetDeletesTheFileAndStopsTheEngine()
     {
         DownloadItem item = Item("file.bin", 10, 10);
         item.Reset();
         Assert.False(File.Exists(item.GetFullPath()));
+
+        RecordingEngine engine = new RecordingEngine();
+        typeof(DownloadItem).GetField("downloader", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(item, engine);
+        item.SetStatus(ItemStatus.Downloading);
+        item.Reset();
+        Assert.True(engine.Stopped);
+        Assert.Equal(ItemStatus.Stopped, item.GetStatus());
+        Assert.Equal(0, item.GetFileSize());
     }
 
     [Fact]

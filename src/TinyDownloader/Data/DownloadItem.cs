@@ -154,14 +154,14 @@ namespace TinyDownloader.Data
         }
 
         /// <summary>
-        /// Counters are cleared only when an engine exists; the file is deleted either way, and a
-        /// delete failure is ignored.
+        /// Counters are cleared only when an engine exists, after the item and its engine are
+        /// stopped; the file is deleted either way, and a delete failure is ignored.
         /// </summary>
         public void Reset()
         {
             if (downloader != null)
             {
-                downloader.Start();
+                Stop();
                 SetDownloaded(0);
                 SetFileSize(0);
             }
