@@ -35,6 +35,7 @@ internal sealed class AdultRedirectResolver : HosterDownloadJob
             na = na.Replace("/ss2.js).replace(/\"", "|");
             na = na.Replace(@"\", "|");
             seq = ExtractMatches(na, "<div class=\"widget widget_tag_thin\"", false);
+            str2 = string.Empty;
             foreach (string key in seq)
             {
                 if (key.Contains("1080p"))

@@ -7,7 +7,7 @@ internal sealed class RegexVideoExtractor : HosterDownloadJob
     private List<string> Get_Matches(string Source)
     {
         List<string> Matches = new List<string>();
-        Regex RX = new Regex(@"[a-z0-9+./]*");
+        Regex RX = new Regex(@"[a-z0-9+./]+");
         MatchCollection Collection = RX.Matches(Source);
 
         foreach (Match M in Collection)

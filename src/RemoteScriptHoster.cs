@@ -21,10 +21,15 @@ sealed class RemoteScriptHoster : HosterDownloadJob {
 
 		if (start >= 0) {
 			int end = html.IndexOf("<end-marker>", start + 5);
+			if (end < 0) {
+				return String.Empty;
+			}
 			string scriptUrl = "<script-url>" + this.IsBusy() + html.Substring(start + 5, end - start - 5);
 
-			var webClient = new WebClient();
-			string script = webClient.DownloadString(scriptUrl);
+			string script;
+			using (var webClient = new WebClient()) {
+				script = webClient.DownloadString(scriptUrl);
+			}
 
 			List<string> links = ExtractMatches(script, "<link-pattern>", false);
 			return links[0];

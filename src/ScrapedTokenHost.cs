@@ -84,7 +84,7 @@ internal sealed class ScrapedTokenHost : WebHostBase
             string str = Rd.ReadToEnd();
             string Match = "onclick=\"mD1('";
             int h = str.IndexOf(Match);
-            Match = str.Substring(h, 400);
+            Match = str.Substring(h, Math.Min(400, str.Length - h));
             string FixedLink = this.ExtractMatches(Match, linkPattern, false)[0];
             return FixedLink;
         }

@@ -97,20 +97,20 @@ internal static class SiteRegistry
     }
 
     /// <summary>
-    /// Matches in both directions: "dl.example.com" matches "example.com", and the reverse also
-    /// holds. The URL host is lower-cased, but hostName is only lower-cased in the second test.
+    /// Matches in both directions at a dot: "dl.example.com" matches "example.com", and the
+    /// reverse also holds, but "notexample.com" does not. Both names are compared lower-cased.
     /// </summary>
     private static bool CheckHost(string hostName, string url)
     {
         try
         {
             Uri uri = new Uri(url);
-            if (uri.Host.ToLower().EndsWith(hostName))
+            if (("." + uri.Host.ToLower()).EndsWith("." + hostName.ToLower()))
             {
                 return true;
             }
 
-            if (hostName.ToLower().EndsWith(uri.Host))
+            if (("." + hostName.ToLower()).EndsWith("." + uri.Host.ToLower()))
             {
                 return true;
             }

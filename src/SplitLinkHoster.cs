@@ -21,6 +21,9 @@ sealed class SplitLinkHoster : HosterDownloadJob {
 		result = HttpUtility.UrlDecode(result);
 
 		List<string> links = ExtractMatches(result, "<link-pattern>", false);
+		if (links.Count == 0) {
+			return String.Empty;
+		}
 		string link = links[0];
 		link = link.Replace("<old-text>", "<new-text>").Replace("<removed-text>", String.Empty);
 

@@ -47,9 +47,8 @@ internal sealed class TokenPremiumSite : WebHostBase
     /// </summary>
     public override string ResolveUrl(string url)
     {
-        // The url is appended as it is, without encoding, so any query characters in it become
-        // part of this request's query.
-        string uri = StringTable.LookupString(1543896386) + _api_token + StringTable.LookupString(1543896333) + url;
+        // The url is encoded, so its own query characters stay inside this request's parameter.
+        string uri = StringTable.LookupString(1543896386) + _api_token + StringTable.LookupString(1543896333) + HttpUtility.UrlEncode(url);
         using (WebClient wc = new WebClient())
         {
             string r = wc.DownloadString(uri);
