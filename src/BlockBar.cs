@@ -36,10 +36,12 @@ public sealed class BlockBar : Control
 
                 using (SolidBrush brush = new SolidBrush(Palette.AccentGreen))
                 {
-                    e.Graphics.FillRectangles(brush, this.GetRectangles());
+                    RectangleF[] rectangles = this.GetRectangles();
+                    if (rectangles.Length > 0)
+                        e.Graphics.FillRectangles(brush, rectangles);
                 }
 
-                ControlPaint.DrawBorder3D(e.Graphics, e.ClipRectangle);
+                ControlPaint.DrawBorder3D(e.Graphics, this.ClientRectangle);
             }
         }
         catch

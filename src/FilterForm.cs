@@ -203,8 +203,9 @@ public sealed class FilterForm : Form
 
     private void FilterForm_FormClosing(object sender, FormClosingEventArgs e)
     {
-        // Every kind of close, including the title bar button, is refused until a row is selected.
-        if (this.listView.SelectedItems.Count == 0)
+        // A close by the user, including the title bar button, is refused until a row is selected,
+        // unless no row is shown; closes by the application or by Windows are never refused.
+        if (e.CloseReason == CloseReason.UserClosing && this.listView.SelectedItems.Count == 0 && this.listView.Items.Count > 0)
         {
             e.Cancel = true;
         }

@@ -6,6 +6,7 @@ using System.IO;
 using System.Windows.Forms;
 using System.Drawing;
 using System.ComponentModel;
+using System.Web;
 
 public sealed class HttpTestForm : Form
 {
@@ -149,8 +150,8 @@ public sealed class HttpTestForm : Form
         req.ContentType = "application/x-www-form-urlencoded";
         req.AllowAutoRedirect = false;
 
-        string username = "username=" + this.txtUsername.Text;
-        string password = "&password=" + this.txtPassword.Text;
+        string username = "username=" + HttpUtility.UrlEncode(this.txtUsername.Text);
+        string password = "&password=" + HttpUtility.UrlEncode(this.txtPassword.Text);
         string loginParams = username + password + "&submit_login=submit";
 
         byte[] bytes = System.Text.Encoding.UTF8.GetBytes(loginParams);
@@ -208,7 +209,7 @@ public sealed class HttpTestForm : Form
 
         using (WebResponse Response = Request.GetResponse())
         using (Stream Stream1 = Response.GetResponseStream())
-        using (FileStream Stream2 = new FileStream(gateway, FileMode.Append, FileAccess.Write, FileShare.Read))
+        using (FileStream Stream2 = new FileStream(gateway, ((HttpWebResponse)Response).StatusCode == HttpStatusCode.PartialContent ? FileMode.Append : FileMode.Create, FileAccess.Write, FileShare.Read))
         {
             byte[] Buffer = new byte[5000];
             int BytesSize = 0;

@@ -583,7 +583,8 @@ sealed class SettingsForm : Form
                     // Images are keyed by file name, which LoadHosts matches as "<site
                     // name>_Icon.gif". Files that fail to load are skipped, and their rows show no
                     // icon.
-                    this.ilsSites.Images.Add(Path.GetFileName(file), new Bitmap(System.Drawing.Image.FromFile(file), new Size(16, 16)));
+                    using (System.Drawing.Image image = System.Drawing.Image.FromFile(file))
+                        this.ilsSites.Images.Add(Path.GetFileName(file), new Bitmap(image, new Size(16, 16)));
                 }
                 catch
                 {
@@ -661,6 +662,7 @@ sealed class SettingsForm : Form
         {
             this.textSaveFolder.Text = folderBrowserDialog.SelectedPath;
         }
+        folderBrowserDialog.Dispose();
     }
 
     private void Method_Global_ButOk(object sender, System.EventArgs e)
@@ -794,6 +796,7 @@ sealed class SettingsForm : Form
             this.lvSites.SelectedItems[0].SubItems[1].Text = options.GetUserName();
             this.lvSites.SelectedItems[0].SubItems[2].Text = string.IsNullOrEmpty(options.GetPassword()) ? string.Empty : StringTable.LookupString(1543892648);
         }
+        options.Dispose();
     }
 
     private void Method_Tiny_SiteMouseMove(object sender, MouseEventArgs e)
@@ -807,8 +810,11 @@ sealed class SettingsForm : Form
         }
         if (this.hoveredSubItem != null)
         {
-            // Restore the normal font on the previously underlined link before forgetting it.
+            // Restore the normal font on the previously underlined link, and release the underlined
+            // one, before forgetting it.
+            Font underlined = this.hoveredSubItem.Font;
             this.hoveredSubItem.Font = this.lvSites.Font;
+            underlined.Dispose();
         }
         this.hoveredSubItem = null;
         this.lvSites.Cursor = Cursors.Default;

@@ -23,8 +23,8 @@ sealed class UpdateForm : Form
     BackgroundWorker bwGet;
     BackgroundWorker bwDownload;
 
-    string updateUrl = "http://download.updates.example/version.xml";
-    string downloadUrl = "http://download.updates.example/TinyDownloaderPortable.exe";
+    string updateUrl = "https://download.updates.example/version.xml";
+    string downloadUrl = "https://download.updates.example/TinyDownloaderPortable.exe";
 
     Version onlineVersion = null;
 
@@ -216,6 +216,13 @@ sealed class UpdateForm : Form
         this.labelChecking.Visible = true;
         this.labelPercent.Text = String.Empty;
 
+        // fehlgeschlagen
+        if (e.Error != null)
+        {
+            this.labelChecking.Text = "The update check failed: " + e.Error.Message;
+            return;
+        }
+
         // neu ist
         if (this.onlineVersion != null && this.onlineVersion > new Version(Application.ProductVersion))
         {
@@ -224,7 +231,7 @@ sealed class UpdateForm : Form
 
 			this.labelNewVersion.Visible= true;
 			this.labelCurrentVersion.Visible = true;
-            this.labelCurrentVersion.Text = "Current version: " + Application.ProductName + " / newest version: " + this.onlineVersion + " ";
+            this.labelCurrentVersion.Text = "Current version: " + Application.ProductVersion + " / newest version: " + this.onlineVersion + " ";
             this.btnUpdate.Enabled = true;
         }
         // already up to date
@@ -281,16 +288,22 @@ sealed class UpdateForm : Form
 		string backupLocation = Application.StartupPath + "\\TinyDownloaderPortable.exe";
 		string tempHolder = Application.StartupPath + "\\TinyDownloaderPortable.ex_";
 
-        // abgebrochen
-        if (this.cancelled)
+        // abgebrochen oder fehlgeschlagen
+        if (this.cancelled || e.Error != null)
         {
             try {
                 File.Delete(backupLocation); }
                 catch {
                 }
 
+            if (e.Error != null)
+                this.labelPercent.Text = "The download failed: " + e.Error.Message;
+
             return;
         }
+
+		// backup holen
+		File.Copy(backupLocation, tempHolder, true);
 
 		// alte version löschen
 		if (File.Exists(currentPortableExe))
@@ -298,9 +311,6 @@ sealed class UpdateForm : Form
 
 		// tempdatei umbenennen
 		File.Move(tempHolder, currentPortableExe);
-
-		// backup holen
-		File.Copy(backupLocation, tempHolder, true);
 
 		// neue Dateie löschen
 		File.Delete(backupLocation);
@@ -328,7 +338,8 @@ sealed class UpdateForm : Form
         }
         catch (Exception)
         {
-            return;
+            // the worker hands the failure on to its completed handler
+            throw;
         }
 
         using (Stream stream = response.GetResponseStream())
@@ -359,7 +370,8 @@ sealed class UpdateForm : Form
         }
         catch (Exception)
         {
-            return;
+            // the worker hands the failure on to its completed handler
+            throw;
         }
 
         // Retrieve the response headers
@@ -381,8 +393,8 @@ sealed class UpdateForm : Form
                     int bytesSent = 0;
                     byte[] buffer = new byte[BUFFERSIZE];
 
-                    // Retrieve content and write it to file until complete
-                    while ((bytesSent = stream.Read(buffer, 0, buffer.Length)) > 0)
+                    // Retrieve content and write it to file until complete or cancelled
+                    while (!bwDownload.CancellationPending && (bytesSent = stream.Read(buffer, 0, buffer.Length)) > 0)
                     {
                         // Write buffered cache to disk
                         fileStream.Write(buffer, 0, bytesSent);
@@ -396,6 +408,7 @@ sealed class UpdateForm : Form
             }
             catch
             {
+                throw;
             }
         }
     }

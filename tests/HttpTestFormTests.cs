@@ -17,10 +17,10 @@ public class HttpTestFormTests
             form.Show();
             form.Controls["txtUrl"].Text = server.Url + "login";
             form.Controls["txtUsername"].Text = "anna";
-            form.Controls["txtPassword"].Text = "secret";
+            form.Controls["txtPassword"].Text = "se&cret=1+2";
             ((Button)form.Controls["btnSetGet"]).PerformClick();
 
-            Assert.Equal("username=anna&password=secret&submit_login=submit", server.Received);
+            Assert.Equal("username=anna&password=se%26cret%3d1%2b2&submit_login=submit", server.Received);
             ListBox list = (ListBox)form.Controls["listBox"];
             Assert.Contains("Content-Length:5", list.Items.Cast<object>());
             Assert.Contains("session:42", list.Items.Cast<object>());

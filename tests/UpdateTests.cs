@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -29,7 +30,7 @@ public class UpdateTests
             Assert.Equal(new Version(2, 5, 1, 0), OnlineVersion(form));
             Assert.True(OnlineVersion(form) > typeof(UpdateForm).Assembly.GetName().Version);
 
-            form.FetchLatestVersion(unreachable + "version.xml");
+            Assert.ThrowsAny<Exception>(() => form.FetchLatestVersion(unreachable + "version.xml"));
             Assert.Null(OnlineVersion(form));
         }
     }
@@ -49,6 +50,28 @@ public class UpdateTests
                 form.DownloadFile(server.Url + "TinyDownloaderPortable.exe");
             }
             Assert.Equal(program, File.ReadAllBytes(target));
+        }
+        finally
+        {
+            File.Delete(target);
+        }
+    }
+
+    [Fact]
+    public void AFailedDownloadInstallsNothing()
+    {
+        string target = Application.StartupPath + "/TinyDownloaderPortable.exe";
+        File.WriteAllText(target, "left over");
+        try
+        {
+            using (UpdateForm form = new UpdateForm())
+            using (LocalServer server = new LocalServer(new byte[] { 1, 2, 3 }))
+            {
+                Exception error = Assert.ThrowsAny<IOException>(() => form.DownloadFile(server.Url + "TinyDownloaderPortable.exe"));
+                typeof(UpdateForm).GetMethod("bwDownlaod_RunWorkerCompleted", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, new RunWorkerCompletedEventArgs(null, error, false) });
+            }
+            Assert.False(File.Exists(target));
+            Assert.False(File.Exists(Application.StartupPath + "/TinyDownloaderPortable.ex_"));
         }
         finally
         {
