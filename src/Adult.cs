@@ -15,7 +15,7 @@ internal sealed class PreferredLinkResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543889199);
     }
@@ -72,7 +72,7 @@ internal sealed class HashSplitResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543889173);
     }
@@ -126,7 +126,7 @@ internal sealed class QuoteSplitResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543889095);
     }
@@ -167,7 +167,7 @@ internal sealed class FirstMatchResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543888979);
     }
@@ -202,7 +202,7 @@ internal sealed class UrlDecodedFirstResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543889029);
     }
@@ -253,7 +253,7 @@ internal sealed class GreaterThanSplitResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543888925);
     }
@@ -301,7 +301,7 @@ internal sealed class CookieFollowingResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543890821);
     }
@@ -483,7 +483,7 @@ internal sealed class ConcatenatedLinkResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543890355);
     }
@@ -536,7 +536,7 @@ internal sealed class RetryingLinkResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543890207);
     }
@@ -640,7 +640,7 @@ internal sealed class BackslashSplitResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543890122);
     }
@@ -693,7 +693,7 @@ internal sealed class LowerCaseMatchResolver : HosterDownloadJob
     {
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543889955);
     }

@@ -12,7 +12,7 @@ internal sealed class AdultHosterPlugin : HosterDownloadJob
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543889633);
     }

@@ -5,7 +5,7 @@ using TinyDownloader.Sites;
 
 internal sealed class AdultLinkExtractor : HosterDownloadJob
 {
-    public override string IsBusy() { return "www.eendoo.co"; }
+    public override string GetHostName() { return "www.eendoo.co"; }
 
     public override HosterType GetHosterType() { return HosterType.Adult; }
 

@@ -5,7 +5,7 @@ using TinyDownloader.Sites;
 
 internal sealed class AdultPageScanner : HosterDownloadJob
 {
-    public override string IsBusy() { return "redporntube.eu"; }
+    public override string GetHostName() { return "redporntube.eu"; }
     public override HosterType GetHosterType() { return HosterType.Adult; }
     public override string ParseDownloadUrl(string Page)
     {

@@ -5,7 +5,7 @@ using TinyDownloader.Sites;
 
 internal sealed class AdultRedirectResolver : HosterDownloadJob
 {
-    public override string IsBusy() { return "privacyyv.com"; }
+    public override string GetHostName() { return "privacyyv.com"; }
 
     public override HosterType GetHosterType() { return HosterType.Adult; }
 

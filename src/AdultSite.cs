@@ -14,7 +14,7 @@ internal sealed class AdultSite : HosterDownloadJob
         return HosterType.Adult;
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543894627);
     }

@@ -11,7 +11,7 @@ internal sealed class BasicAuthSite : WebHostBase
         return false;
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543894004);
     }

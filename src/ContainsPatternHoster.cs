@@ -12,7 +12,7 @@ sealed class ContainsPatternHoster : HosterDownloadJob {
 		return HosterType.Adult;
 	}
 
-	public override string IsBusy() {
+	public override string GetHostName() {
 		return "<decrypt-string>";
 	}
 

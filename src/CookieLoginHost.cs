@@ -3,7 +3,7 @@ using System.Web;
 
 internal sealed class CookieLoginHost : WebHostBase
 {
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return "leech-it-easy.com";
 

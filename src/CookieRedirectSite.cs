@@ -12,7 +12,7 @@ using TinyDownloader.Sites;
 /// </summary>
 internal sealed class CookieRedirectSite : WebHostBase
 {
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543896135);
     }

@@ -10,7 +10,7 @@ internal sealed class DisabledSite : WebHostBase
         return false;
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543896315);
     }

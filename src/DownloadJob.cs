@@ -18,7 +18,7 @@ abstract partial class DownloadJob : IDownloadEngine {
 	protected DownloadJob() {
 	}
 
-	public abstract void SetActive(bool isClipboardDownload = false);
+	public abstract void Start(bool isClipboardDownload = false);
 
 	public abstract TinyDownloader.Sites.HosterType GetHosterType();
 
@@ -26,9 +26,9 @@ abstract partial class DownloadJob : IDownloadEngine {
 
 	public abstract void Stop();
 
-	public abstract string IsBusy();
+	public abstract string GetHostName();
 
-	public bool Start() {
+	public bool IsBusy() {
 		return isBusy;
 	}
 
@@ -268,7 +268,7 @@ abstract partial class DownloadJob : IDownloadEngine {
 			SetBusy(false);
 			return;
 		}
-		SetActive(false);
+		Start(false);
 	}
 
 	private sealed partial class PartCallbackState {

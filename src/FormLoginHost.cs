@@ -10,7 +10,7 @@ internal sealed class FormLoginHost : WebHostBase
         return false;
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return "dl.dropbox.com";
     }

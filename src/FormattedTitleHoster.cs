@@ -8,7 +8,7 @@ sealed class FormattedTitleHoster : HosterDownloadJob {
 		: base() {
 	}
 
-	public override string IsBusy() {
+	public override string GetHostName() {
 		return "<decrypt-string>";
 	}
 

@@ -73,7 +73,7 @@ abstract class HosterDownloadJob : DownloadJob {
 	/// A null SyncContext means the async steps and OnVideoPageDownloaded run on thread-pool
 	/// threads, not on the UI thread.
 	/// </summary>
-	public override void SetActive(bool isClipboardDownload = false) {
+	public override void Start(bool isClipboardDownload = false) {
 		isPauseRequested = false;
 		SetBusy(true);
 		Wintellect.Threading.AsyncProgModel.AsyncEnumerator ae;

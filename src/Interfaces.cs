@@ -23,16 +23,16 @@ internal interface IPartCountSource
 }
 
 /// <summary>
-/// Attach comes before Start; Start tells whether the engine is busy, and SetActive sets an idle
-/// engine going. IsBusy gives the host name the engine serves.
+/// Attach comes before Start; IsBusy tells whether the engine is still working, and Start sets an
+/// idle engine going. GetHostName gives the host name the engine serves.
 /// </summary>
 internal interface IDownloadEngine
 {
     void Attach(DownloadItem item);
-    void SetActive(bool active);
-    bool Start();
+    void Start(bool active);
+    bool IsBusy();
     void Stop();
-    string IsBusy();
+    string GetHostName();
     bool SupportsResume();
     TinyDownloader.Sites.HosterType GetHosterType();
 }

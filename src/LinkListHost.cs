@@ -6,7 +6,7 @@ using System.Web;
 
 internal sealed class LinkListHost : WebHostBase
 {
-    public override string IsBusy() { return "filejungle.com"; }
+    public override string GetHostName() { return "filejungle.com"; }
 
     public override void PrepareDownload()
     {

@@ -8,7 +8,7 @@ using System.Web;
 /// </summary>
 internal sealed class MultiDecodeSite : HosterDownloadJob
 {
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543893346);
     }

@@ -9,7 +9,7 @@ sealed class MultiPatternHoster : HosterDownloadJob {
 		: base() {
 	}
 
-	public override string IsBusy() {
+	public override string GetHostName() {
 		return "AdPu.xyz";
 	}
 

@@ -2,7 +2,7 @@ using System.Web;
 
 internal sealed class PostLoginHost : WebHostBase
 {
-    public override string IsBusy() { return "dl.dropbox.com"; }
+    public override string GetHostName() { return "dl.dropbox.com"; }
 
     public override void PrepareDownload()
     {

@@ -23,7 +23,7 @@ internal sealed class RegexVideoExtractor : HosterDownloadJob
 
     public override HosterType GetHosterType() { return HosterType.Video; }
 
-    public override string IsBusy() { return "hostingbulk.com"; }
+    public override string GetHostName() { return "hostingbulk.com"; }
 
     public override string ParseDownloadUrl(string na)
     {

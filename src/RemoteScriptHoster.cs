@@ -12,7 +12,7 @@ sealed class RemoteScriptHoster : HosterDownloadJob {
 		return HosterType.Adult;
 	}
 
-	public override string IsBusy() {
+	public override string GetHostName() {
 		return "<decrypt-string>";
 	}
 
@@ -24,7 +24,7 @@ sealed class RemoteScriptHoster : HosterDownloadJob {
 			if (end < 0) {
 				return String.Empty;
 			}
-			string scriptUrl = "<script-url>" + this.IsBusy() + html.Substring(start + 5, end - start - 5);
+			string scriptUrl = "<script-url>" + this.GetHostName() + html.Substring(start + 5, end - start - 5);
 
 			string script;
 			using (var webClient = new WebClient()) {

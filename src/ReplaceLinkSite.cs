@@ -6,7 +6,7 @@ using System.Web;
 
 internal sealed class ReplaceLinkSite : HosterDownloadJob
 {
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543894600);
     }

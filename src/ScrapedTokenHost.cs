@@ -6,7 +6,7 @@ using System.Web;
 
 internal sealed class ScrapedTokenHost : WebHostBase
 {
-    public override string IsBusy() { return "megaupload.com"; }
+    public override string GetHostName() { return "megaupload.com"; }
 
     public override void PrepareDownload()
     {

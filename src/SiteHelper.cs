@@ -86,7 +86,7 @@ internal static class SiteRegistry
             {
                 IDownloadEngine host = (IDownloadEngine)Activator.CreateInstance(t);
                 // Only engines whose SupportsResume is true can be returned.
-                if (host.SupportsResume() && CheckHost(host.IsBusy(), url))
+                if (host.SupportsResume() && CheckHost(host.GetHostName(), url))
                 {
                     return host;
                 }
@@ -141,7 +141,7 @@ internal static class SiteRegistry
                     if (host.SupportsResume())
                     {
                         // Names are stored lower-case to fit the lower-cased host in CheckHost.
-                        _haveAccount.Add(host.IsBusy().ToLower());
+                        _haveAccount.Add(host.GetHostName().ToLower());
                     }
                 }
             }
@@ -169,7 +169,7 @@ internal static class SiteRegistry
                     if (host.SupportsResume())
                     {
                         SiteInfo info = new SiteInfo();
-                        info.SetName(host.IsBusy().ToLower());
+                        info.SetName(host.GetHostName().ToLower());
                         info.SetHoster(host.GetHosterType());
                         _supportedHoster.Add(info);
                     }

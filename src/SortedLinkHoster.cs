@@ -9,7 +9,7 @@ sealed class SortedLinkHoster : HosterDownloadJob {
 		: base() {
 	}
 
-	public override string IsBusy() {
+	public override string GetHostName() {
 		return "AdItAu";
 	}
 

@@ -14,7 +14,7 @@ internal sealed class SortedLinkSite : HosterDownloadJob
         return false;
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543893611);
     }

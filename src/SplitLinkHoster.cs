@@ -8,7 +8,7 @@ sealed class SplitLinkHoster : HosterDownloadJob {
 		: base() {
 	}
 
-	public override string IsBusy() {
+	public override string GetHostName() {
 		return "<decrypt-string>";
 	}
 

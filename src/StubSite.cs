@@ -5,7 +5,7 @@ using TinyDownloader.Sites;
 /// </summary>
 internal sealed class StubSite : WebHostBase
 {
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543896159);
     }

@@ -11,7 +11,7 @@ internal sealed class TokenPremiumSite : WebHostBase
 {
     private string _api_token;
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543896498);
     }

@@ -9,7 +9,7 @@ using System.Web;
 /// </summary>
 internal sealed class TrimmedSite : HosterDownloadJob
 {
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return StringTable.LookupString(1543894553);
     }

@@ -7,7 +7,7 @@ internal sealed class UnsupportedHostFour : WebHostBase
         return false;
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return "rapidshield.com";
     }

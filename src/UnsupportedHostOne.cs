@@ -7,7 +7,7 @@ internal sealed class UnsupportedHostOne : WebHostBase
         return false;
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return "mediafire.com";
     }

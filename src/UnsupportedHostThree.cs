@@ -6,7 +6,7 @@ internal sealed class UnsupportedHostThree : WebHostBase
     {
         return false;
     }
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return "keepfile.com";
     }

@@ -7,7 +7,7 @@ internal sealed class UnsupportedHostTwo :  WebHostBase
         return false;
     }
 
-    public override string IsBusy()
+    public override string GetHostName()
     {
         return "keep2share.cc";
     }

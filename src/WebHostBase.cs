@@ -24,7 +24,7 @@ abstract class WebHostBase : DownloadJob
 
     private bool PrerequisitesFulfilled(){
     	
-    	Account = AppSettings.FindHost(this.IsBusy());
+    	Account = AppSettings.FindHost(this.GetHostName());
 		if(Account==null || string.IsNullOrEmpty(Account.UserName) || string.IsNullOrEmpty(Account.Password ))
 		{
 			return false;
@@ -34,7 +34,7 @@ abstract class WebHostBase : DownloadJob
     }
     
     
-    public override void SetActive(bool Resume = false)
+    public override void Start(bool Resume = false)
     {
         isPauseRequested = false;
         SetBusy(true);

@@ -485,7 +485,7 @@ internal sealed class AppSettings
 }
 internal sealed class LinkParser : HosterDownloadJob
 {
-	public override string IsBusy()
+	public override string GetHostName()
 	{
 		return "CineHindi.io";
 	}
@@ -536,7 +536,7 @@ internal static class Palette
 }
 internal sealed class NameParser : HosterDownloadJob
 {
-	public override string IsBusy()
+	public override string GetHostName()
 	{
 		return "VidUpme.me";
 	}
@@ -571,7 +571,7 @@ internal sealed class NameParser : HosterDownloadJob
 }
 internal sealed class SizeParser : HosterDownloadJob
 {
-	public override string IsBusy()
+	public override string GetHostName()
 	{
 		return "xsharez";
 	}

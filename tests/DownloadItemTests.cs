@@ -62,10 +62,10 @@ public class DownloadItemTests : IDisposable
     {
         public bool Stopped;
         public void Attach(DownloadItem item) { }
-        public void SetActive(bool active) { }
-        public bool Start() { return true; }
+        public void Start(bool active) { }
+        public bool IsBusy() { return true; }
         public void Stop() { this.Stopped = true; }
-        public string IsBusy() { return null; }
+        public string GetHostName() { return null; }
         public bool SupportsResume() { return true; }
         public TinyDownloader.Sites.HosterType GetHosterType() { return TinyDownloader.Sites.HosterType.File; }
     }

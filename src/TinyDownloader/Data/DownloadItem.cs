@@ -131,9 +131,9 @@ namespace TinyDownloader.Data
                 downloader.Attach(this);
             }
             // An engine that is not busy yet is set going.
-            if (!downloader.Start())
+            if (!downloader.IsBusy())
             {
-                downloader.SetActive(false);
+                downloader.Start(false);
             }
         }
 
