@@ -7,7 +7,7 @@ internal static class ConfigStore
     /// Sets or removes the program's entry under the current user's Run key, so that it starts
     /// with Windows or no longer does.
     /// </summary>
-    public static void zd(string name, bool enabled)
+    public static void SetAutoStart(string name, bool enabled)
     {
         using (RegistryKey run = Registry.CurrentUser.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run"))
         {

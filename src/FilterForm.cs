@@ -194,7 +194,7 @@ public sealed class FilterForm : Form
         // Without a selection the dialog stays open and only a message is shown.
         if (this.listView.SelectedIndices.Count == 0)
         {
-            MessageBox.Show(StringTable.LookupString(1543866228), AppPaths.pn(), MessageBoxButtons.OK, MessageBoxIcon.Hand);
+            MessageBox.Show(StringTable.LookupString(1543866228), Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             return;
         }
 

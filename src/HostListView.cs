@@ -13,16 +13,15 @@ internal sealed class HostListView : ListView
     /// <summary>
     /// Sets the state of one group through LVM_SETGROUPINFO, which takes the group's id.
     /// </summary>
-    public void acm(ListViewGroup group, ListLayout state)
+    public void SetGroupState(ListViewGroup group, ListViewGroupState state)
     {
         // Windows Forms keeps the id of a group internal.
         int id = (int)typeof(ListViewGroup).GetProperty("ID", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(group, null);
-        // In LVGROUP terms: cbSize, mask, stateMask and state.
-        NativeWideInfo info = new NativeWideInfo();
-        info.Size = Marshal.SizeOf(typeof(NativeWideInfo));
-        info.Timestamp = NativeTimestamp.State;
-        info.Depth = (int)state;
-        info.Flags = state;
+        ListViewGroupInfo info = new ListViewGroupInfo();
+        info.Size = Marshal.SizeOf(typeof(ListViewGroupInfo));
+        info.Mask = ListViewGroupMask.State;
+        info.StateMask = (int)state;
+        info.State = state;
         IntPtr buffer = Marshal.AllocHGlobal(info.Size);
         try
         {
@@ -40,7 +39,7 @@ internal sealed class HostListView : ListView
 /// The group state flags of LVGROUP (LVGS_*).
 /// </summary>
 [Flags]
-public enum ListLayout
+public enum ListViewGroupState
 {
     Collapsible = 0x8
 }
@@ -49,7 +48,7 @@ public enum ListLayout
 /// The mask flags of LVGROUP (LVGF_*), which say what fields are set.
 /// </summary>
 [Flags]
-public enum NativeTimestamp
+public enum ListViewGroupMask
 {
     State = 0x4
 }

@@ -632,9 +632,9 @@ sealed class SettingsForm : Form
         AppSettings.SetThreadCount((int)this.numericThreadCount.Value);
         AppSettings.SetRetryCount((int)this.numericRetryCount.Value);
         AppSettings.SetAutoStart(this.checkAutoStart.Checked);
-        // The autostart choice is also handed to ConfigStore.zd together with AppPaths.pn(),
+        // The autostart choice also goes to the registry's Run key under the program's name,
         // besides being stored in the settings.
-        ConfigStore.zd(AppPaths.pn(), this.checkAutoStart.Checked);
+        ConfigStore.SetAutoStart(Application.ProductName, this.checkAutoStart.Checked);
         AppSettings.SetMinimizeToTray(this.checkMinimizeToTray.Checked);
         AppSettings.SetShowNotifications(this.checkShowNotifications.Checked);
         AppSettings.SetShowHidden(this.checkShowHidden.Checked);
@@ -750,7 +750,7 @@ sealed class SettingsForm : Form
         foreach (ListViewGroup listViewGroup2 in this.lvSites.Groups)
         {
             // Groups are made collapsible only after the headers are complete.
-            lvSites.acm(listViewGroup2, ListLayout.Collapsible);
+            lvSites.SetGroupState(listViewGroup2, ListViewGroupState.Collapsible);
         }
     }
 

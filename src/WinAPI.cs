@@ -28,42 +28,42 @@ public partial struct NativeListItem
 }
 
 /// <summary>
-/// Sequential layout with Unicode strings; the field order and types define the native structure
-/// and must not change.
+/// LVGROUP, in sequential layout with Unicode strings; the field order and types define the native
+/// structure and must not change.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-public struct NativeWideInfo
+public struct ListViewGroupInfo
 {
 	/// <summary>
 	/// Set to the marshalled size of this struct before passing it to native code.
 	/// </summary>
 	public int Size;
-	public NativeTimestamp Timestamp;
+	public ListViewGroupMask Mask;
 	[MarshalAs(UnmanagedType.LPWStr)]
-	public string Name;
-	public int Attributes;
+	public string Header;
+	public int HeaderLength;
 	[MarshalAs(UnmanagedType.LPWStr)]
-	public string Caption;
-	public int Width;
-	public int Height;
-	public int Depth;
-	public ListLayout Flags;
-	public uint Mode;
-	public IntPtr Handle;
-	public uint Count;
+	public string Footer;
+	public int FooterLength;
+	public int GroupId;
+	public int StateMask;
+	public ListViewGroupState State;
+	public uint Align;
+	public IntPtr Subtitle;
+	public uint SubtitleLength;
 	[MarshalAs(UnmanagedType.LPWStr)]
-	public string Label;
-	public uint Offset;
+	public string Task;
+	public uint TaskLength;
 	[MarshalAs(UnmanagedType.LPWStr)]
-	public string Tag;
-	public uint Limit;
+	public string DescriptionTop;
+	public uint DescriptionTopLength;
 	[MarshalAs(UnmanagedType.LPWStr)]
-	public string Comment;
-	public uint Extra;
-	public int X;
-	public int Y;
-	public int Z;
-	public IntPtr Parent;
-	public IntPtr Context;
-	public IntPtr Cookie;
+	public string DescriptionBottom;
+	public uint DescriptionBottomLength;
+	public int TitleImage;
+	public int ExtendedImage;
+	public int FirstItem;
+	public IntPtr ItemCount;
+	public IntPtr SubsetTitle;
+	public IntPtr SubsetTitleLength;
 }
