@@ -168,7 +168,7 @@ internal sealed class DownloadTask
         }
         // Asks only for the bytes still missing. With Start=0, End=999 and 400 bytes on disk, this
         // requests 400..999.
-        RangeRequests.SetRange(_request, _part.Start + _part.Downloaded, _part.End);
+        _request.AddRange(_part.Start + _part.Downloaded, _part.End);
 
         try
         {

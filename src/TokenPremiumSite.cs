@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Net;
 using System.Web;
+using System.Web.Script.Serialization;
 using TinyDownloader.Sites;
 
 /// <summary>
@@ -35,8 +36,8 @@ internal sealed class TokenPremiumSite : WebHostBase
     /// </summary>
     private void ParseAPIToken()
     {
-        JsonHelper s = new JsonHelper();
-        Dictionary<string, object> dict = s.DeserializeObject<Dictionary<string, object>>(ResponseText);
+        JavaScriptSerializer s = new JavaScriptSerializer();
+        Dictionary<string, object> dict = s.Deserialize<Dictionary<string, object>>(ResponseText);
         Dictionary<string, object> d = (Dictionary<string, object>)dict[StringTable.LookupString(1543896418)];
         _api_token = d[StringTable.LookupString(1543896401)].ToString();
     }
@@ -63,8 +64,8 @@ internal sealed class TokenPremiumSite : WebHostBase
     /// </summary>
     private static string ParseAPILink(string response)
     {
-        JsonHelper j = new JsonHelper();
-        Dictionary<string, object> dict = j.DeserializeObject<Dictionary<string, object>>(response);
+        JavaScriptSerializer j = new JavaScriptSerializer();
+        Dictionary<string, object> dict = j.Deserialize<Dictionary<string, object>>(response);
         Dictionary<string, object> d = (Dictionary<string, object>)dict[StringTable.LookupString(1543896418)];
 
         return d[StringTable.LookupString(1543896321)].ToString();
