@@ -43,13 +43,13 @@ internal sealed class AppSettings
 	private static string lastUrl;
 
 	[DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
-	private static extern int GetPrivateProfileString(string A_0, string A_1, string A_2, StringBuilder A_3, int A_4, string A_5);
+	private static extern int GetPrivateProfileString(string section, string key, string defaultValue, StringBuilder returnedString, int size, string fileName);
 
 	[DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
-	private static extern int WritePrivateProfileString(string A_0, string A_1, string A_2, string A_3);
+	private static extern int WritePrivateProfileString(string section, string key, string value, string fileName);
 
 	[DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
-	private static extern int GetPrivateProfileInt(string A_0, string A_1, int A_2, string A_3);
+	private static extern int GetPrivateProfileInt(string section, string key, int defaultValue, string fileName);
 
 	/// <summary>
 	/// Returns null whenever Windows copied zero characters. This includes a missing key with an
@@ -497,28 +497,25 @@ internal sealed class LinkParser : HosterDownloadJob
 	/// </summary>
 	public override string ParseDownloadUrl(string pageSource)
 	{
-		string result2;
+		string result;
 		try
 		{
 			string htmlDecode = HttpUtility.HtmlDecode(pageSource);
 			List<string> list = this.ExtractMatches(htmlDecode, ">", false);
-			List<string>.Enumerator enumerator = list.GetEnumerator();
-			while (enumerator.MoveNext())
+			foreach (string current in list)
 			{
-				string current = enumerator.Current;
 				if (current.Contains("#download\">") || current.Contains("HD\">"))
 				{
-					string result = current;
-					return result;
+					return current;
 				}
 			}
-			result2 = string.Empty;
+			result = string.Empty;
 		}
 		catch (Exception)
 		{
-			result2 = string.Empty;
+			result = string.Empty;
 		}
-		return result2;
+		return result;
 	}
 }
 internal static class Palette
@@ -547,26 +544,24 @@ internal sealed class NameParser : HosterDownloadJob
 	/// </summary>
 	public override string ParseDownloadUrl(string pageSource)
 	{
-		string result2;
+		string result;
 		try
 		{
 			string htmlDecode = HttpUtility.HtmlDecode(pageSource);
 			htmlDecode = HttpUtility.UrlDecode(htmlDecode);
 			List<string> list = this.ExtractMatches(htmlDecode, "target=\"ifr\"", false);
 			List<string> list2 = new List<string>();
-			List<string>.Enumerator enumerator = list.GetEnumerator();
-			while (enumerator.MoveNext())
+			foreach (string current in list)
 			{
-				string current = enumerator.Current;
 				list2.Add(current.Replace("\"btn btn-agree\">", string.Empty).Trim());
 			}
-			result2 = list2[0];
+			result = list2[0];
 		}
 		catch (Exception)
 		{
-			result2 = string.Empty;
+			result = string.Empty;
 		}
-		return result2;
+		return result;
 	}
 }
 internal sealed class SizeParser : HosterDownloadJob
@@ -582,9 +577,9 @@ internal sealed class SizeParser : HosterDownloadJob
 		try
 		{
 			string text = link.Replace("https://xsharez.com/", string.Empty);
-			long num = long.Parse(text);
-			GetItem().setPartialRefererUri(num.ToString() + "k/");
-			result = "https://srv4.xsharez.com/dl/file/" + num.ToString() + "/video.mp4";
+			long id = long.Parse(text);
+			GetItem().SetPartialRefererUri(id.ToString() + "k/");
+			result = "https://srv4.xsharez.com/dl/file/" + id.ToString() + "/video.mp4";
 		}
 		catch
 		{
@@ -625,16 +620,16 @@ internal static class SystemPower
 	private static extern IntPtr GetCurrentProcess();
 
 	[DllImport("advapi32.dll", ExactSpelling = true, SetLastError = true)]
-	private static extern bool OpenProcessToken(IntPtr A_0, int A_1, ref IntPtr A_2);
+	private static extern bool OpenProcessToken(IntPtr processHandle, int desiredAccess, ref IntPtr tokenHandle);
 
 	[DllImport("advapi32.dll", SetLastError = true)]
-	private static extern bool LookupPrivilegeValue(string A_0, string A_1, ref long A_2);
+	private static extern bool LookupPrivilegeValue(string systemName, string name, ref long luid);
 
 	[DllImport("advapi32.dll", ExactSpelling = true, SetLastError = true)]
-	private static extern bool AdjustTokenPrivileges(IntPtr A_0, bool A_1, ref TokenPrivileges A_2, int A_3, IntPtr A_4, IntPtr A_5);
+	private static extern bool AdjustTokenPrivileges(IntPtr tokenHandle, bool disableAllPrivileges, ref TokenPrivileges newState, int bufferLength, IntPtr previousState, IntPtr returnLength);
 
 	[DllImport("user32.dll", ExactSpelling = true, SetLastError = true)]
-	private static extern bool ExitWindowsEx(int A_0, int A_1);
+	private static extern bool ExitWindowsEx(int flags, int reason);
 
 	public static void Shutdown()
 	{
@@ -656,11 +651,11 @@ internal static class SystemPower
 	private static void ExitWindows(int nType)
 	{
 		TokenPrivileges privileges = default(TokenPrivileges);
-		IntPtr value = SystemPower.GetCurrentProcess();
-		IntPtr zero = IntPtr.Zero;
+		IntPtr process = SystemPower.GetCurrentProcess();
+		IntPtr token = IntPtr.Zero;
 		// 40 is TOKEN_ADJUST_PRIVILEGES (0x20) combined with TOKEN_QUERY (0x08), the access
 		// AdjustTokenPrivileges needs on the token.
-		SystemPower.OpenProcessToken(value, 40, ref zero);
+		SystemPower.OpenProcessToken(process, 40, ref token);
 		privileges.PrivilegeCount = 1;
 		privileges.Luid = 0L;
 		// 2 is SE_PRIVILEGE_ENABLED, so the adjust call below turns the privilege on rather than
@@ -669,7 +664,7 @@ internal static class SystemPower
 		SystemPower.LookupPrivilegeValue(null, "SeShutdownPrivilege", ref privileges.Luid);
 		// Zero buffer length and null out-pointers mean the previous privilege state is not
 		// returned.
-		SystemPower.AdjustTokenPrivileges(zero, false, ref privileges, 0, IntPtr.Zero, IntPtr.Zero);
+		SystemPower.AdjustTokenPrivileges(token, false, ref privileges, 0, IntPtr.Zero, IntPtr.Zero);
 		// The second argument of 0 gives no shutdown reason code.
 		SystemPower.ExitWindowsEx(nType, 0);
 	}

@@ -244,7 +244,7 @@ namespace TinyDownloader.Data
         /// A referer for the part requests, relative to the item's address.
         /// </summary>
         public string GetPartialRefererUri() { return _PartialRefererUri; }
-        public void setPartialRefererUri(string uri) { _PartialRefererUri = uri; }
+        public void SetPartialRefererUri(string uri) { _PartialRefererUri = uri; }
 
         public List<string> GetMirrors()
         {
