@@ -408,7 +408,7 @@ sealed class SettingsForm : Form
         this.btnSaveFolder.TabIndex = 7;
         this.btnSaveFolder.Text = "...";
         this.btnSaveFolder.UseVisualStyleBackColor = true;
-        this.btnSaveFolder.Click += new System.EventHandler(this.Method_Global_BrowseFolder);
+        this.btnSaveFolder.Click += new System.EventHandler(this.btnSaveFolder_Click);
         // 
         // sitesPage
         // 
@@ -447,9 +447,9 @@ sealed class SettingsForm : Form
         this.lvSites.TabIndex = 0;
         this.lvSites.UseCompatibleStateImageBehavior = false;
         this.lvSites.View = System.Windows.Forms.View.Details;
-        this.lvSites.MouseClick += new System.Windows.Forms.MouseEventHandler(this.Method_Tiny_SiteClick);
-        this.lvSites.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.Method_Tiny_Dialog_UserData);
-        this.lvSites.MouseMove += new System.Windows.Forms.MouseEventHandler(this.Method_Tiny_SiteMouseMove);
+        this.lvSites.MouseClick += new System.Windows.Forms.MouseEventHandler(this.lvSites_MouseClick);
+        this.lvSites.MouseDoubleClick += new System.Windows.Forms.MouseEventHandler(this.lvSites_MouseDoubleClick);
+        this.lvSites.MouseMove += new System.Windows.Forms.MouseEventHandler(this.lvSites_MouseMove);
         // 
         // colName
         // 
@@ -486,7 +486,7 @@ sealed class SettingsForm : Form
         this.butOk.TabIndex = 6;
         this.butOk.Text = StringTable.LookupString(1543883180);
         this.butOk.UseVisualStyleBackColor = true;
-        this.butOk.Click += new System.EventHandler(this.Method_Global_ButOk);
+        this.butOk.Click += new System.EventHandler(this.butOk_Click);
         // 
         // butCancel
         // 
@@ -497,7 +497,7 @@ sealed class SettingsForm : Form
         this.butCancel.TabIndex = 6;
         this.butCancel.Text = StringTable.LookupString(1543882866);
         this.butCancel.UseVisualStyleBackColor = true;
-        this.butCancel.Click += new System.EventHandler(this.Method_Global_ButCancel);
+        this.butCancel.Click += new System.EventHandler(this.butCancel_Click);
         // 
         // SettingsForm
         // 
@@ -643,13 +643,10 @@ sealed class SettingsForm : Form
         AppSettings.SaveSettings();
     }
 
-    private void Method_Global_BrowseFolder(object sender, EventArgs e)
+    private void btnSaveFolder_Click(object sender, EventArgs e)
     {
-        FolderBrowserDialog folderBrowserDialog;
-
-        FolderBrowserDialog folderBrowserDialog1 = new FolderBrowserDialog();
-        folderBrowserDialog1.Description = StringTable.LookupString(1543892748);
-        folderBrowserDialog = folderBrowserDialog1;
+        FolderBrowserDialog folderBrowserDialog = new FolderBrowserDialog();
+        folderBrowserDialog.Description = StringTable.LookupString(1543892748);
 
         // Preselect the current folder only if it exists; otherwise the dialog opens at its
         // default.
@@ -665,7 +662,7 @@ sealed class SettingsForm : Form
         folderBrowserDialog.Dispose();
     }
 
-    private void Method_Global_ButOk(object sender, System.EventArgs e)
+    private void butOk_Click(object sender, System.EventArgs e)
     {
         this.UpdateEntry();
         AppSettings.SaveHosts(this.hosts);
@@ -683,7 +680,7 @@ sealed class SettingsForm : Form
 
     }
 
-    private void Method_Global_ButCancel(object sender, System.EventArgs e)
+    private void butCancel_Click(object sender, System.EventArgs e)
     {
         this.Close();
     }
@@ -707,12 +704,12 @@ sealed class SettingsForm : Form
             ListViewItem listViewItem = new ListViewItem(current.GetName());
             listViewItem.UseItemStyleForSubItems = false;
             listViewItem.ImageKey = current.GetName() + "_Icon.gif";
-            bool flag = false;
+            bool found = false;
             foreach (TinyDownloader.Data.HostData host in this.hosts)
             {
                 if (host.HostName == current.GetName())
                 {
-                    flag = true;
+                    found = true;
                     listViewItem.SubItems.Add(host.UserName);
                     // The password itself is never shown, only a fixed marker when one is set.
                     listViewItem.SubItems.Add(string.IsNullOrEmpty(host.Password) ? string.Empty : StringTable.LookupString(1543892648));
@@ -720,7 +717,7 @@ sealed class SettingsForm : Form
                     break;
                 }
             }
-            if (!flag)
+            if (!found)
             {
                 listViewItem.SubItems.Add(string.Empty);
                 listViewItem.SubItems.Add(string.Empty);
@@ -742,19 +739,18 @@ sealed class SettingsForm : Form
         }
         foreach (ListViewGroup listViewGroup in this.lvSites.Groups)
         {
-            ListViewGroup group = listViewGroup;
             // This runs after every item has a group, so the count appended to each header is
             // final.
-            group.Header = group.Header + StringTable.LookupString(1543892617) + listViewGroup.Items.Count + " ::";
+            listViewGroup.Header = listViewGroup.Header + StringTable.LookupString(1543892617) + listViewGroup.Items.Count + " ::";
         }
-        foreach (ListViewGroup listViewGroup2 in this.lvSites.Groups)
+        foreach (ListViewGroup listViewGroup in this.lvSites.Groups)
         {
             // Groups are made collapsible only after the headers are complete.
-            lvSites.SetGroupState(listViewGroup2, ListViewGroupState.Collapsible);
+            lvSites.SetGroupState(listViewGroup, ListViewGroupState.Collapsible);
         }
     }
 
-    private void Method_Tiny_Dialog_UserData(object sender, MouseEventArgs e)
+    private void lvSites_MouseDoubleClick(object sender, MouseEventArgs e)
     {
         string key = lvSites.SelectedItems[0].Text;
         CredentialsDialog options = new CredentialsDialog(key);
@@ -770,26 +766,25 @@ sealed class SettingsForm : Form
         }
         if (options.ShowDialog() == DialogResult.OK)
         {
-            bool flag = false;
-            foreach (TinyDownloader.Data.HostData current2 in this.hosts)
+            bool found = false;
+            foreach (TinyDownloader.Data.HostData host in this.hosts)
             {
-                if (current2.HostName == key)
+                if (host.HostName == key)
                 {
-                    flag = true;
-                    current2.UserName = options.GetUserName();
-                    current2.Password = options.GetPassword();
+                    found = true;
+                    host.UserName = options.GetUserName();
+                    host.Password = options.GetPassword();
                 }
             }
             // A host is added to the list only after its first OK. The list is saved only when the
             // main OK is pressed.
-            if (!flag)
+            if (!found)
             {
-                TinyDownloader.Data.HostData HostData = new TinyDownloader.Data.HostData();
-                HostData.HostName = key;
-                HostData.UserName = options.GetUserName();
-                HostData.Password = options.GetPassword();
-                TinyDownloader.Data.HostData hd = HostData;
-                this.hosts.Add(hd);
+                TinyDownloader.Data.HostData hostData = new TinyDownloader.Data.HostData();
+                hostData.HostName = key;
+                hostData.UserName = options.GetUserName();
+                hostData.Password = options.GetPassword();
+                this.hosts.Add(hostData);
             }
             // Update the row in place so the list matches without rebuilding it, and mask the
             // password the same way LoadHosts does.
@@ -799,7 +794,7 @@ sealed class SettingsForm : Form
         options.Dispose();
     }
 
-    private void Method_Tiny_SiteMouseMove(object sender, MouseEventArgs e)
+    private void lvSites_MouseMove(object sender, MouseEventArgs e)
     {
         ListViewHitTestInfo listViewHitTestInfo = this.lvSites.HitTest(e.Location);
         // Moving within the same subitem, including over no subitem twice, needs no work. This
@@ -829,7 +824,7 @@ sealed class SettingsForm : Form
         }
     }
 
-    private void Method_Tiny_SiteClick(object sender, MouseEventArgs e)
+    private void lvSites_MouseClick(object sender, MouseEventArgs e)
     {
         ListViewHitTestInfo listViewHitTestInfo = this.lvSites.HitTest(e.Location);
         // Same File-group rule as the hover underline, checked again here because a click can
