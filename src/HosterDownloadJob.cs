@@ -76,10 +76,9 @@ abstract class HosterDownloadJob : DownloadJob {
 	public override void Start(bool isClipboardDownload = false) {
 		isPauseRequested = false;
 		SetBusy(true);
-		Wintellect.Threading.AsyncProgModel.AsyncEnumerator ae;
-		Wintellect.Threading.AsyncProgModel.AsyncEnumerator ae1 =
+		Wintellect.Threading.AsyncProgModel.AsyncEnumerator ae =
 			new Wintellect.Threading.AsyncProgModel.AsyncEnumerator();
-		ae1.SyncContext = null; ae = ae1;
+		ae.SyncContext = null;
 		ae.BeginExecute(DownloadingVideoPage(ae), OnVideoPageDownloaded, null);
 	}
 

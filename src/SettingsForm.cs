@@ -729,7 +729,7 @@ sealed class SettingsForm : Form
             this.lvSites.Items.Add(listViewItem);
             // The lookup key is the enum name, so it must match the names used when the groups
             // were added above.
-            listViewItem.Group = this.lvSites.Groups[Enum.GetName(typeof(TinyDownloader.Sites.HosterType), current.GetHoster())];
+            listViewItem.Group = this.lvSites.Groups[Enum.GetName(typeof(TinyDownloader.Sites.HosterType), current.GetHosterType())];
             // Only File hosters get account-link text. The hover and click handlers treat an empty
             // column 3 as "no link".
             if (listViewItem.Group.Name == Enum.GetName(typeof(TinyDownloader.Sites.HosterType), TinyDownloader.Sites.HosterType.File))

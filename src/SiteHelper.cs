@@ -8,27 +8,27 @@ using TinyDownloader.Sites;
 /// </summary>
 internal struct SiteInfo
 {
-    private string _hoster;
-    private HosterType _hostertype;
+    private string _name;
+    private HosterType _hosterType;
 
     public string GetName()
     {
-        return _hoster;
+        return _name;
     }
 
     public void SetName(string name)
     {
-        _hoster = name;
+        _name = name;
     }
 
-    public HosterType GetHoster()
+    public HosterType GetHosterType()
     {
-        return _hostertype;
+        return _hosterType;
     }
 
-    public void SetHoster(HosterType hosterType)
+    public void SetHosterType(HosterType hosterType)
     {
-        _hostertype = hosterType;
+        _hosterType = hosterType;
     }
 }
 
@@ -39,8 +39,8 @@ internal struct SiteInfo
 /// </summary>
 internal static class SiteRegistry
 {
-    private static List<string> _haveAccount;
-    private static List<SiteInfo> _supportedHoster;
+    private static List<string> _supportedHosts;
+    private static List<SiteInfo> _siteInfos;
 
     /// <summary>
     /// Any parse failure counts as unsupported, so a malformed URL returns false and never throws.
@@ -128,9 +128,9 @@ internal static class SiteRegistry
     /// </summary>
     private static List<string> SupportedHosts()
     {
-        if (_haveAccount == null)
+        if (_supportedHosts == null)
         {
-            _haveAccount = new List<string>();
+            _supportedHosts = new List<string>();
 
             Assembly assembly = Assembly.GetCallingAssembly();
             foreach (Type t in assembly.GetTypes())
@@ -141,13 +141,13 @@ internal static class SiteRegistry
                     if (host.SupportsResume())
                     {
                         // Names are stored lower-case to fit the lower-cased host in CheckHost.
-                        _haveAccount.Add(host.GetHostName().ToLower());
+                        _supportedHosts.Add(host.GetHostName().ToLower());
                     }
                 }
             }
         }
 
-        return _haveAccount;
+        return _supportedHosts;
     }
 
     /// <summary>
@@ -156,9 +156,9 @@ internal static class SiteRegistry
     /// </summary>
     public static List<SiteInfo> GetSiteInfos()
     {
-        if (_supportedHoster == null)
+        if (_siteInfos == null)
         {
-            _supportedHoster = new List<SiteInfo>();
+            _siteInfos = new List<SiteInfo>();
 
             Assembly assembly = Assembly.GetCallingAssembly();
             foreach (Type t in assembly.GetTypes())
@@ -170,13 +170,13 @@ internal static class SiteRegistry
                     {
                         SiteInfo info = new SiteInfo();
                         info.SetName(host.GetHostName().ToLower());
-                        info.SetHoster(host.GetHosterType());
-                        _supportedHoster.Add(info);
+                        info.SetHosterType(host.GetHosterType());
+                        _siteInfos.Add(info);
                     }
                 }
             }
         }
 
-        return _supportedHoster;
+        return _siteInfos;
     }
 }

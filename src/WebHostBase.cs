@@ -39,13 +39,9 @@ abstract class WebHostBase : DownloadJob
         isPauseRequested = false;
         SetBusy(true);
 
-        AsyncEnumerator ThreadSafe;
-
-        AsyncEnumerator CompletionSafe = new AsyncEnumerator();
-        CompletionSafe.SyncContext = null;
-        ThreadSafe = CompletionSafe;
-     
-        ThreadSafe.BeginExecute(ThreadSafe_Completed(ThreadSafe), ThreadSafe_Completed, null);
+        AsyncEnumerator ae = new AsyncEnumerator();
+        ae.SyncContext = null;
+        ae.BeginExecute(RequestingDownload(ae), OnDownloadRequested, null);
 
 
     }
@@ -55,7 +51,7 @@ abstract class WebHostBase : DownloadJob
         return LinkFromText;
     }
 
-    private  IEnumerator<int> ThreadSafe_Completed(AsyncEnumerator ae)
+    private  IEnumerator<int> RequestingDownload(AsyncEnumerator ae)
     {
         if(!PrerequisitesFulfilled())
         {
@@ -264,7 +260,7 @@ abstract class WebHostBase : DownloadJob
 	}
 
 
-    #region Simplers
+    #region Requests
     public void PostForm(string Link, string PostContent,bool DoSaveHTMLDocument)
     {
         HttpWebRequest Req = CreateRequest(Link);
@@ -288,7 +284,7 @@ abstract class WebHostBase : DownloadJob
 
         }
         this.Cookies = Req.CookieContainer;
-        Fix(Cookies);
+        AddDomainsWithoutDot(Cookies);
        
         
     }
@@ -309,13 +305,13 @@ abstract class WebHostBase : DownloadJob
             if (DoSaveHTMLDocument) ResponseText = new StreamReader(Resp.GetResponseStream()).ReadToEnd();
         }
         this.Cookies = Req.CookieContainer;
-        Fix(Cookies);
+        AddDomainsWithoutDot(Cookies);
         
     }
     #endregion
-    #region Thready Helper
+    #region Helpers
     
-    private void Fix(CookieContainer cc)
+    private void AddDomainsWithoutDot(CookieContainer cc)
     {
         // get the private hashtable    
         Type masterType = typeof(CookieContainer);
@@ -324,16 +320,15 @@ abstract class WebHostBase : DownloadJob
         // add each key that starts with '.' again without the dot
         ArrayList keyList = new ArrayList(domainHash.Keys);
         foreach (String key in keyList) {
-        	String kz = key;
-        	if (kz[0] == '.') {
-        		String newKey = kz.Remove(0,1);
+        	if (key[0] == '.') {
+        		String newKey = key.Remove(0,1);
         		domainHash[newKey] = domainHash[key];
         	}
         }
     }
     
     
-    private void ThreadSafe_Completed(IAsyncResult ar)
+    private void OnDownloadRequested(IAsyncResult ar)
     {
         RunJob();
     }
