@@ -30,11 +30,11 @@ internal sealed class PreferredLinkResolver : HosterDownloadJob
         string text = HttpUtility.HtmlDecode(page);
         List<string> elements = ExtractMatches(text, this.linkPattern, true);
         List<string> list = new List<string>();
-        foreach (string str in elements)
+        foreach (string element in elements)
         {
-            string str2 = HttpUtility.UrlDecode(str);
-            string str3 = str2.Replace(StringTable.LookupString(1543889853), string.Empty);
-            string item = str3.Replace(StringTable.LookupString(1543889845), StringTable.LookupString(1543889853));
+            string decoded = HttpUtility.UrlDecode(element);
+            string trimmed = decoded.Replace(StringTable.LookupString(1543889853), string.Empty);
+            string item = trimmed.Replace(StringTable.LookupString(1543889845), StringTable.LookupString(1543889853));
             item = item.Replace(StringTable.LookupString(1543889834), StringTable.LookupString(1543889822));
             // Duplicates are removed after the rewrites, so variants that rewrite to the same text
             // collapse into one entry.
@@ -139,20 +139,14 @@ internal sealed class QuoteSplitResolver : HosterDownloadJob
 
     public override string ParseDownloadUrl(string page)
     {
-        string str2;
-        List<string> elements;
-        string[] strArray;
         try
         {
-            str2 = HttpUtility.HtmlDecode(page);
-            str2 = HttpUtility.UrlDecode(str2);
-            elements = ExtractMatches(str2, StringTable.LookupString(1543889070), false);
-            strArray = elements[0].Split('\'');
-            string str3 = strArray[0];
+            string decoded = HttpUtility.HtmlDecode(page);
+            decoded = HttpUtility.UrlDecode(decoded);
+            List<string> elements = ExtractMatches(decoded, StringTable.LookupString(1543889070), false);
+            string link = elements[0].Split('\'')[0];
             // The extracted text is decoded again in reverse order: URL first, then HTML.
-            string str4 = HttpUtility.UrlDecode(str3);
-            string str5 = HttpUtility.HtmlDecode(str4);
-            return str5;
+            return HttpUtility.HtmlDecode(HttpUtility.UrlDecode(link));
         }
         catch (Exception)
         {
@@ -215,34 +209,31 @@ internal sealed class UrlDecodedFirstResolver : HosterDownloadJob
 
     public override string ParseDownloadUrl(string page)
     {
-        string str2;
-        List<string> elements;
-        string str3;
+        string result;
         try
         {
-            str2 = HttpUtility.HtmlDecode(page);
+            string decoded = HttpUtility.HtmlDecode(page);
             // Only HTML decoding is applied before matching. Each match is URL-decoded afterwards.
-            elements = ExtractMatches(str2, StringTable.LookupString(1543889005), false);
+            List<string> elements = ExtractMatches(decoded, StringTable.LookupString(1543889005), false);
             List<string> list = new List<string>();
-            foreach (string str4 in elements)
+            foreach (string element in elements)
             {
-                string str5 = HttpUtility.UrlDecode(str4);
-                list.Add(str5);
+                list.Add(HttpUtility.UrlDecode(element));
             }
             if (list.Count > 0)
             {
-                str3 = list[0];
+                result = list[0];
             }
             else
             {
-                str3 = string.Empty;
+                result = string.Empty;
             }
         }
         catch (Exception)
         {
-            str3 = string.Empty;
+            result = string.Empty;
         }
-        return str3;
+        return result;
     }
 
 }
@@ -265,21 +256,14 @@ internal sealed class GreaterThanSplitResolver : HosterDownloadJob
 
     public override string ParseDownloadUrl(string page)
     {
-        string str2;
-        List<string> elements;
-        string str3;
-        string str4;
-        string[] strArray;
         try
         {
-            str2 = HttpUtility.HtmlDecode(page);
-            str2 = HttpUtility.UrlDecode(str2);
-            elements = ExtractMatches(str2, StringTable.LookupString(1543888907), false);
+            string decoded = HttpUtility.HtmlDecode(page);
+            decoded = HttpUtility.UrlDecode(decoded);
+            List<string> elements = ExtractMatches(decoded, StringTable.LookupString(1543888907), false);
             // The match is cut at the first '>', and that part fills the format's placeholder.
-            strArray = elements[0].Split('>');
-            str3 = strArray[0];
-            str4 = string.Format(StringTable.LookupString(1543890929), str3);
-            page = FetchPage(str4);
+            string id = elements[0].Split('>')[0];
+            page = FetchPage(string.Format(StringTable.LookupString(1543890929), id));
             // The second page is matched without any decoding.
             elements = ExtractMatches(page, StringTable.LookupString(1543890854), false);
             return elements[0];
@@ -313,43 +297,28 @@ internal sealed class CookieFollowingResolver : HosterDownloadJob
 
     public override string ParseDownloadUrl(string page)
     {
-        string str3;
-        string str4;
-        string str5;
-        List<string> list;
-        string[] strArray;
-        string[] strArray2;
-        string str6;
-        string str7;
-        string str11;
         try
         {
-            str3 = HttpUtility.HtmlDecode(page);
-            str4 = this.ExtractMatches(str3, StringTable.LookupString(1543890801), false)[0].Replace(StringTable.LookupString(1543890790), string.Empty).Replace(StringTable.LookupString(1543890777), string.Empty).Replace(StringTable.LookupString(1543890769), string.Empty);
-            str5 = this.ExtractMatches(str3, StringTable.LookupString(1543890761), false)[0].Replace(StringTable.LookupString(1543890745), String.Empty)
+            string decoded = HttpUtility.HtmlDecode(page);
+            string first = this.ExtractMatches(decoded, StringTable.LookupString(1543890801), false)[0].Replace(StringTable.LookupString(1543890790), string.Empty).Replace(StringTable.LookupString(1543890777), string.Empty).Replace(StringTable.LookupString(1543890769), string.Empty);
+            string second = this.ExtractMatches(decoded, StringTable.LookupString(1543890761), false)[0].Replace(StringTable.LookupString(1543890745), String.Empty)
                 .Replace(StringTable.LookupString(1543890777), String.Empty)
                 .Replace(StringTable.LookupString(1543890769), String.Empty);
-            str11 = String.Format(StringTable.LookupString(1543890735), str4.Trim(), str5.Trim());
+            string address = String.Format(StringTable.LookupString(1543890735), first.Trim(), second.Trim());
             // Fetch returns headers at [0] and body at [1] only for a non-binary response. A
             // missing body makes list[1] throw, and the catch returns an empty string.
-            list = Fetch(str11);
+            List<string> list = Fetch(address);
             page = list[1];
             page = HttpUtility.HtmlDecode(page);
             page = HttpUtility.UrlDecode(page);
-            char[] chArray = new char[1];
             // Convert.ToChar needs a one-character string. Anything else throws and ends in an
             // empty result.
-            chArray[0] = Convert.ToChar(StringTable.LookupString(1543890659));
-            strArray = page.Split(chArray);
-            str6 = strArray[0].Replace(StringTable.LookupString(1543890651), StringTable.LookupString(1543885243));
-            char[] chArray2 = new char[1];
-            chArray2[0] = Convert.ToChar(StringTable.LookupString(1543880932));
-            strArray2 = str6.Split(chArray2);
-            str7 = strArray2[1].Replace(StringTable.LookupString(1543880932), string.Empty);
-            str7 = HttpUtility.HtmlDecode(str7);
-            str7 = HttpUtility.UrlDecode(str7);
-            str7 = str7.Replace(StringTable.LookupString(1543889853), string.Empty);
-            return str7;
+            string head = page.Split(Convert.ToChar(StringTable.LookupString(1543890659)))[0].Replace(StringTable.LookupString(1543890651), StringTable.LookupString(1543885243));
+            string link = head.Split(Convert.ToChar(StringTable.LookupString(1543880932)))[1].Replace(StringTable.LookupString(1543880932), string.Empty);
+            link = HttpUtility.HtmlDecode(link);
+            link = HttpUtility.UrlDecode(link);
+            link = link.Replace(StringTable.LookupString(1543889853), string.Empty);
+            return link;
         }
         catch (Exception)
         {
@@ -364,17 +333,16 @@ internal sealed class CookieFollowingResolver : HosterDownloadJob
         List<string> list = new List<string>();
         try
         {
-            int num;
             // This is process-wide and raises the limit for every host to 2000 connections.
-            ServicePointManager.DefaultConnectionLimit = 0x7d0;
+            ServicePointManager.DefaultConnectionLimit = 2000;
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
             if (CookieValues.Count > 0)
             {
                 request.Headers.Add(HttpRequestHeader.Cookie, BuildCookieHeader());
             }
-            // 0x186a0 ms = 100 seconds, for both the connect/response wait and each stream read.
-            request.ReadWriteTimeout = 0x186a0;
-            request.Timeout = 0x186a0;
+            // 100000 ms = 100 seconds, for both the connect/response wait and each stream read.
+            request.ReadWriteTimeout = 100000;
+            request.Timeout = 100000;
             request.AllowAutoRedirect = true;
             request.MaximumAutomaticRedirections = 10;
             request.Method = StringTable.LookupString(1543892398);
@@ -382,42 +350,41 @@ internal sealed class CookieFollowingResolver : HosterDownloadJob
             request.Accept = StringTable.LookupString(1543890625);
             request.UserAgent = StringTable.LookupString(1543890523);
             HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-            string str = string.Empty;
+            string headers = string.Empty;
             // GetResponse throws a WebException for error statuses, which leaves the list empty.
             if (((response.StatusCode == HttpStatusCode.OK) | (response.StatusCode == HttpStatusCode.Found)) | (response.StatusCode == HttpStatusCode.PartialContent))
             {
                 // The joined header text is used only for the marker test below. The list stores
                 // Headers.ToString() instead.
-                for (num = 0; num < response.Headers.Count; num++)
+                for (int i = 0; i < response.Headers.Count; i++)
                 {
-                    str = str + StringTable.LookupString(1543885243) + string.Format(StringTable.LookupString(1543890460), response.Headers.Keys[num], response.Headers.Get(num));
+                    headers = headers + StringTable.LookupString(1543885243) + string.Format(StringTable.LookupString(1543890460), response.Headers.Keys[i], response.Headers.Get(i));
                 }
                 list.Add(response.Headers.ToString());
                 bool isBinary = response.ContentType.Contains(StringTable.LookupString(1543890444))
-                    | response.ContentType.ToString().Contains(StringTable.LookupString(1543890431))
+                    | response.ContentType.Contains(StringTable.LookupString(1543890431))
                     | response.ContentType.Contains(StringTable.LookupString(1543890412))
                     | response.ContentType.Contains(StringTable.LookupString(1543890401));
-                if (!isBinary && !str.ToString().ToLower().Contains(StringTable.LookupString(1543890390)))
+                if (!isBinary && !headers.ToLower().Contains(StringTable.LookupString(1543890390)))
                 {
-                    string item = string.Empty;
+                    string body = string.Empty;
                     List<string> collection = new List<string>();
                     Stream responseStream = response.GetResponseStream();
                     // GetEncoding throws on an unknown name, and the outer catch then returns the
                     // headers only.
                     Encoding encoding = Encoding.GetEncoding(StringTable.LookupString(1543890374));
                     StreamReader reader = new StreamReader(responseStream, encoding);
-                    char[] buffer = new char[0x101];
+                    char[] buffer = new char[257];
                     // The loop reads at most 256 characters at a time until the stream reports 0.
-                    for (int count = reader.Read(buffer, 0, 0x100); count > 0; count = reader.Read(buffer, 0, 0x100))
+                    for (int count = reader.Read(buffer, 0, 256); count > 0; count = reader.Read(buffer, 0, 256))
                     {
-                        string str3 = new string(buffer, 0, count);
-                        collection.Add(str3);
+                        collection.Add(new string(buffer, 0, count));
                     }
-                    foreach (string str4 in collection)
+                    foreach (string chunk in collection)
                     {
-                        item = item + str4;
+                        body = body + chunk;
                     }
-                    list.Add(item);
+                    list.Add(body);
                     try
                     {
                         responseStream.Close();
@@ -452,26 +419,17 @@ internal sealed class CookieFollowingResolver : HosterDownloadJob
 
     private string BuildCookieHeader()
     {
-        string str = string.Empty;
-        string str2 = string.Empty;
-        foreach (string str3 in CookieValues.Keys)
+        string header = string.Empty;
+        string separator = string.Empty;
+        foreach (string name in CookieValues.Keys)
         {
-            string str4 = str;
-            string[] textArray1 = new string[]
-            {
-                str4,
-                str2,
-                str3,
-                StringTable.LookupString(1543890777),
-                CookieValues[str3]
-            };
-            str = string.Concat(textArray1);
+            header = string.Concat(header, separator, name, StringTable.LookupString(1543890777), CookieValues[name]);
             // The separator is set after the first pair, so it appears only between pairs. With
             // two entries the result is name1, "=" text, value1, separator, name2, "=" text,
             // value2, in dictionary key order.
-            str2 = StringTable.LookupString(1543890362);
+            separator = StringTable.LookupString(1543890362);
         }
-        return str;
+        return header;
     }
 }
 
@@ -498,28 +456,28 @@ internal sealed class ConcatenatedLinkResolver : HosterDownloadJob
     /// </summary>
     public override string ParseDownloadUrl(string page)
     {
-        string str2 = HttpUtility.HtmlDecode(page);
-        List<string> elements = ExtractMatches(str2, StringTable.LookupString(1543890334), false);
-        List<string> list2 = ExtractMatches(str2, StringTable.LookupString(1543890314), false);
+        string decoded = HttpUtility.HtmlDecode(page);
+        List<string> elements = ExtractMatches(decoded, StringTable.LookupString(1543890334), false);
+        List<string> seconds = ExtractMatches(decoded, StringTable.LookupString(1543890314), false);
         // The third pattern runs on the first match of the second pattern, not on the page.
-        List<string> list3 = ExtractMatches(list2[0], StringTable.LookupString(1543890296), false);
+        List<string> thirds = ExtractMatches(seconds[0], StringTable.LookupString(1543890296), false);
         elements[0] = elements[0].Replace(StringTable.LookupString(1543890236), StringTable.LookupString(1543889307));
-        list2[0] = list2[0].Replace(StringTable.LookupString(1543890227), string.Empty);
+        seconds[0] = seconds[0].Replace(StringTable.LookupString(1543890227), string.Empty);
         List<string> list = new List<string>();
         // The list always holds exactly one entry, so that entry is returned whichever branch
         // runs.
-        list.Add(list3[0] + StringTable.LookupString(1543890215) + elements[0]);
+        list.Add(thirds[0] + StringTable.LookupString(1543890215) + elements[0]);
         if (list.Count > 0)
         {
-            foreach (string str4 in list)
+            foreach (string link in list)
             {
-                if (str4.Contains(StringTable.LookupString(1543892114)))
+                if (link.Contains(StringTable.LookupString(1543892114)))
                 {
-                    return str4;
+                    return link;
                 }
-                if (str4.Contains(StringTable.LookupString(1543892100)))
+                if (link.Contains(StringTable.LookupString(1543892100)))
                 {
-                    return str4;
+                    return link;
                 }
             }
             return list[0];
@@ -548,22 +506,13 @@ internal sealed class RetryingLinkResolver : HosterDownloadJob
 
     public override string ParseDownloadUrl(string page)
     {
-        string str2;
-        string[] elements;
-        string str9;
-        List<string> source;
-        List<string> list3;
-        string str13;
-        string[] strArray;
         try
         {
-            str2 = null;
             // There is no retry limit. The wait continues every 5 seconds for as long as the fetch
             // returns that exact value.
             while (true)
             {
-                str2 = FetchPage(page);
-                if (str2 != StringTable.LookupString(1543890180))
+                if (FetchPage(page) != StringTable.LookupString(1543890180))
                 {
                     break;
                 }
@@ -571,58 +520,52 @@ internal sealed class RetryingLinkResolver : HosterDownloadJob
             }
             // The second URL is rebuilt from the input URL, not from the fetched body. The first
             // fetch only decides whether to wait.
-            string str3 = page;
-            str3 = str3.Replace(StringTable.LookupString(1543883498), string.Empty);
-            char[] separator = new char[1];
-            separator[0] = Convert.ToChar(StringTable.LookupString(1543890215));
-            elements = str3.Split(separator);
-            str9 = StringTable.LookupString(1543890159);
-            foreach (string str10 in elements)
+            string[] segments = page.Replace(StringTable.LookupString(1543883498), string.Empty).Split(Convert.ToChar(StringTable.LookupString(1543890215)));
+            string address = StringTable.LookupString(1543890159);
+            foreach (string segment in segments)
             {
                 // Segments whose trimmed text equals the looked-up value are dropped. Each kept
                 // segment is appended after the separator.
-                if (!(str10.Trim() == StringTable.LookupString(1543882023)))
+                if (!(segment.Trim() == StringTable.LookupString(1543882023)))
                 {
-                    str9 = str9 + StringTable.LookupString(1543890215) + str10;
+                    address = address + StringTable.LookupString(1543890215) + segment;
                 }
             }
-            str2 = FetchPage(str9);
-            str2 = HttpUtility.HtmlDecode(str2);
-            str2 = HttpUtility.UrlDecode(str2);
-            string str11 = HttpUtility.HtmlDecode(str2);
-            str11 = HttpUtility.UrlDecode(str11);
-            source = ExtractMatches(str11, StringTable.LookupString(1543890140), false);
-            list3 = new List<string>();
-            foreach (string str12 in source)
+            string body = FetchPage(address);
+            body = HttpUtility.HtmlDecode(body);
+            body = HttpUtility.UrlDecode(body);
+            body = HttpUtility.HtmlDecode(body);
+            body = HttpUtility.UrlDecode(body);
+            List<string> matches = ExtractMatches(body, StringTable.LookupString(1543890140), false);
+            List<string> links = new List<string>();
+            foreach (string match in matches)
             {
                 // The per-match try skips a malformed match without losing the others.
                 try
                 {
-                    str13 = str12.Replace(StringTable.LookupString(1543889587), StringTable.LookupString(1543885243));
-                    strArray = str13.Split(Convert.ToChar(StringTable.LookupString(1543885243)));
+                    string[] parts = match.Replace(StringTable.LookupString(1543889587), StringTable.LookupString(1543885243)).Split(Convert.ToChar(StringTable.LookupString(1543885243)));
                     // If the character is absent, LastIndexOf gives -1 and Substring throws, so
                     // that match is skipped.
-                    int num = strArray[1].LastIndexOf(Convert.ToChar(StringTable.LookupString(1543889822)));
-                    string str14 = strArray[1].Substring(0, num);
-                    list3.Add(StringTable.LookupString(1543889587) + str14);
+                    int end = parts[1].LastIndexOf(Convert.ToChar(StringTable.LookupString(1543889822)));
+                    links.Add(StringTable.LookupString(1543889587) + parts[1].Substring(0, end));
                 }
                 catch (Exception)
                 { }
             }
-            if (list3.Count > 0)
+            if (links.Count > 0)
             {
-                foreach (string str15 in list3)
+                foreach (string link in links)
                 {
-                    if (str15.Contains(StringTable.LookupString(1543892114)))
+                    if (link.Contains(StringTable.LookupString(1543892114)))
                     {
-                        return str15;
+                        return link;
                     }
-                    if (str15.Contains(StringTable.LookupString(1543892100)))
+                    if (link.Contains(StringTable.LookupString(1543892100)))
                     {
-                        return str15;
+                        return link;
                     }
                 }
-                return list3[0];
+                return links[0];
             }
             return string.Empty;
         }

@@ -6,24 +6,21 @@ using System.Web;
 
 internal sealed class AdultHosterPlugin : HosterDownloadJob
 {
-    // Methods
     public AdultHosterPlugin()
     {
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
     public override string GetHostName()
     {
         return StringTable.LookupString(1543889633);
     }
 
-    [System.Runtime.CompilerServices.SpecialName]
     public override TinyDownloader.Sites.HosterType GetHosterType()
     {
         return TinyDownloader.Sites.HosterType.Adult;
     }
 
-    public override string ParseDownloadUrl(string @as)
+    public override string ParseDownloadUrl(string page)
     {
         string Result;
         try
@@ -31,35 +28,35 @@ internal sealed class AdultHosterPlugin : HosterDownloadJob
             // HTML entities are decoded before URL escapes, so an entity that expands to a percent
             // sequence is also unescaped; swapping the two calls changes which text reaches the
             // matcher.
-            string HTML = HttpUtility.HtmlDecode(@as);
-            HTML = HttpUtility.UrlDecode(HTML);
+            string html = HttpUtility.HtmlDecode(page);
+            html = HttpUtility.UrlDecode(html);
 
-            List<string> aSource = this.ExtractMatches(HTML, StringTable.LookupString(1543889611), false);
-            List<string> L3 = new List<string>();
+            List<string> matches = this.ExtractMatches(html, StringTable.LookupString(1543889611), false);
+            List<string> fragments = new List<string>();
 
-            foreach (string str in aSource)
+            foreach (string str in matches)
             {
                 // Each match is split on a single separator character; the looked-up string must
                 // be non-empty or Convert.ToChar throws, which the catch turns into an empty
                 // result.
-                string[] tmp = str.Split(new char[] { Convert.ToChar(StringTable.LookupString(1543891989)) });
+                string[] parts = str.Split(new char[] { Convert.ToChar(StringTable.LookupString(1543891989)) });
 
-                foreach (string t in tmp)
+                foreach (string t in parts)
                 {
                     // The comparison lowercases only the fragment, so the marker must already be
                     // lowercase to match.
                     if (t.ToLower().Contains(StringTable.LookupString(1543889587)))
                     {
-                        L3.Add(t);
+                        fragments.Add(t);
                     }
                 }
             }
 
             // Only the first matching fragment is returned, in match order; no matches gives an
             // empty string, as does any exception.
-            if (L3.Count > 0)
+            if (fragments.Count > 0)
             {
-                Result = L3[0];
+                Result = fragments[0];
                 return Result;
             }
 
