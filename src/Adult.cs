@@ -597,25 +597,22 @@ internal sealed class BackslashSplitResolver : HosterDownloadJob
     {
         try
         {
-            string str2 = HttpUtility.HtmlDecode(page);
-            List<string> elements = ExtractMatches(str2, StringTable.LookupString(1543890096), false);
+            string decoded = HttpUtility.HtmlDecode(page);
+            List<string> elements = ExtractMatches(decoded, StringTable.LookupString(1543890096), false);
             List<string> list = new List<string>();
-            foreach (string str3 in elements)
+            foreach (string element in elements)
             {
-                string str4 = HttpUtility.UrlDecode(str3);
-                string str5 = str4.Replace(StringTable.LookupString(1543890082), string.Empty);
-                string str6 = str5.Replace(StringTable.LookupString(1543890065), StringTable.LookupString(1543889853));
+                string link = HttpUtility.UrlDecode(element).Replace(StringTable.LookupString(1543890082), string.Empty).Replace(StringTable.LookupString(1543890065), StringTable.LookupString(1543889853));
                 // Only the text before the first backslash is kept.
-                str5 = str6.Split('\\')[0];
-                list.Add(str5);
+                list.Add(link.Split('\\')[0]);
             }
             if (list.Count > 0)
             {
-                foreach (string str7 in list)
+                foreach (string link in list)
                 {
-                    if (str7.Contains(StringTable.LookupString(1543892478)) || str7.Contains(StringTable.LookupString(1543889646)))
+                    if (link.Contains(StringTable.LookupString(1543892478)) || link.Contains(StringTable.LookupString(1543889646)))
                     {
-                        return str7;
+                        return link;
                     }
                 }
                 return list[0];
@@ -648,53 +645,37 @@ internal sealed class LowerCaseMatchResolver : HosterDownloadJob
 
     public override string ParseDownloadUrl(string page)
     {
-        List<string> list2;
-        string str3;
-        List<string> list3;
-        List<string> list;
-        string str4;
-        string str6;
-        string str7;
-        string str8;
         try
         {
-            list2 = new List<string>();
-            str3 = HttpUtility.HtmlDecode(page);
-            list3 = new List<string>();
-            list3 = ExtractMatches(str3, StringTable.LookupString(1543889928), false);
-            str4 = string.Empty;
-            foreach (string str5 in list3)
+            List<string> links = new List<string>();
+            string decoded = HttpUtility.HtmlDecode(page);
+            string address = string.Empty;
+            foreach (string element in ExtractMatches(decoded, StringTable.LookupString(1543889928), false))
             {
-                str6 = str5.Replace(StringTable.LookupString(1543896058), string.Empty);
-                str7 = str6.Replace(StringTable.LookupString(1543896046), string.Empty);
                 // Only the first match is used, because of the break below.
-                str4 = StringTable.LookupString(1543896034) + str7;
+                address = StringTable.LookupString(1543896034) + element.Replace(StringTable.LookupString(1543896058), string.Empty).Replace(StringTable.LookupString(1543896046), string.Empty);
                 break;
             }
-            str8 = FetchPage(str4);
-            str8 = HttpUtility.HtmlDecode(str8);
-            list = new List<string>();
-            list = ExtractMatches(str8, StringTable.LookupString(1543896006), false);
+            string fetched = HttpUtility.HtmlDecode(FetchPage(address));
+            List<string> list = ExtractMatches(fetched, StringTable.LookupString(1543896006), false);
             // If the fetched page has no matches, the original page is searched instead.
-            if (list.Count == 0x0)
+            if (list.Count == 0)
             {
-                list = ExtractMatches(str3, StringTable.LookupString(1543896006), false);
+                list = ExtractMatches(decoded, StringTable.LookupString(1543896006), false);
             }
-            foreach (string str9 in list)
+            foreach (string match in list)
             {
-                string str10 = HttpUtility.HtmlDecode(str9);
-                str10 = HttpUtility.UrlDecode(str10);
-                list2.Add(str10);
+                links.Add(HttpUtility.UrlDecode(HttpUtility.HtmlDecode(match)));
             }
-            if (list2.Count > 0)
+            if (links.Count > 0)
             {
-                foreach (string str11 in list2)
+                foreach (string link in links)
                 {
                     // The candidate is lower-cased, so the test is case-insensitive only when the
                     // looked-up marker is lower-case.
-                    if (str11.ToLower().Contains(StringTable.LookupString(1543895983)))
+                    if (link.ToLower().Contains(StringTable.LookupString(1543895983)))
                     {
-                        return str11;
+                        return link;
                     }
                 }
             }

@@ -9,47 +9,30 @@ internal sealed class AdultRedirectResolver : HosterDownloadJob
 
     public override HosterType GetHosterType() { return HosterType.Adult; }
 
-    public override string ParseDownloadUrl(string na)
+    public override string ParseDownloadUrl(string page)
     {
-        string name;
-        List<string> seq;
-        string str;
-        string[] strArray;
-        string str2;
-        string str3;
-        string[] strArray2;
-        string str5, str6;
         try
         {
-            name = HttpUtility.HtmlDecode(na);
-            seq = ExtractMatches(name, "</script>", false);
-            str = HttpUtility.UrlDecode(seq[0].Replace("$.post('/pl0y3r/siplay.php','", string.Empty));
-            char[] separator = new char[] { Convert.ToChar(StringTable.LookupString(1543891989)) };
-            strArray = str.Split(separator);
-            str2 = strArray[2];
-            str2 = str2.Replace("'", "|");
-            string[] strArray3 = str2.Split(new char[] { '|' });
-            str2 = strArray3[1];
-            str3 = string.Format("http://privacyyv.com/pl0y3r/siplay.php?id={0}&st={0}&title={0}&doc=17&f=10", str2);
-            na = FetchPage(str3);
-            na = na.Replace("/ss2.js).replace(/\"", "|");
-            na = na.Replace(@"\", "|");
-            seq = ExtractMatches(na, "<div class=\"widget widget_tag_thin\"", false);
-            str2 = string.Empty;
-            foreach (string key in seq)
+            string decoded = HttpUtility.HtmlDecode(page);
+            List<string> matches = ExtractMatches(decoded, "</script>", false);
+            string post = HttpUtility.UrlDecode(matches[0].Replace("$.post('/pl0y3r/siplay.php','", string.Empty));
+            string[] fields = post.Split(Convert.ToChar(StringTable.LookupString(1543891989)));
+            string id = fields[2].Replace("'", "|").Split('|')[1];
+            page = FetchPage(string.Format("http://privacyyv.com/pl0y3r/siplay.php?id={0}&st={0}&title={0}&doc=17&f=10", id));
+            page = page.Replace("/ss2.js).replace(/\"", "|");
+            page = page.Replace(@"\", "|");
+            matches = ExtractMatches(page, "<div class=\"widget widget_tag_thin\"", false);
+            string link = string.Empty;
+            foreach (string key in matches)
             {
                 if (key.Contains("1080p"))
                 {
-                    str2 = key.Replace(StringTable.LookupString(1543895819), string.Empty);
+                    link = key.Replace(StringTable.LookupString(1543895819), string.Empty);
                 }
             }
-            str2 = str2.Replace(StringTable.LookupString(1543895807), "|");
-            str2 = str2.Replace(' ', '#');
-            char[] chArray2 = new char[1] { '#' };
-            strArray2 = str2.Split(chArray2);
-            str5 = HttpUtility.UrlDecode(strArray2[0]);
-            str6 = HttpUtility.HtmlDecode(str5);
-            return str6;
+            link = link.Replace(StringTable.LookupString(1543895807), "|");
+            link = link.Replace(' ', '#');
+            return HttpUtility.HtmlDecode(HttpUtility.UrlDecode(link.Split('#')[0]));
         }
         catch (Exception)
         {

@@ -4,7 +4,7 @@ using TinyDownloader.Sites;
 
 internal sealed class RegexVideoExtractor : HosterDownloadJob
 {
-    private List<string> Get_Matches(string Source)
+    private List<string> GetMatches(string Source)
     {
         List<string> Matches = new List<string>();
         Regex RX = new Regex(@"[a-z0-9+./]+");
@@ -25,8 +25,8 @@ internal sealed class RegexVideoExtractor : HosterDownloadJob
 
     public override string GetHostName() { return "hostingbulk.com"; }
 
-    public override string ParseDownloadUrl(string na)
+    public override string ParseDownloadUrl(string page)
     {
-        return Get_Matches(na)[0];
+        return GetMatches(page)[0];
     }
 }
