@@ -71,7 +71,7 @@ public sealed class HttpTestForm : Form
         this.btnSetGet.TabIndex = 1;
         this.btnSetGet.Text = "SetGET";
         this.btnSetGet.UseVisualStyleBackColor = true;
-        this.btnSetGet.Click += new System.EventHandler(this.btnClick2);
+        this.btnSetGet.Click += new System.EventHandler(this.btnSetGet_Click);
         // 
         // txtUrl
         // 
@@ -121,7 +121,7 @@ public sealed class HttpTestForm : Form
         this.myButton.TabIndex = 4;
         this.myButton.Text = "myButton";
         this.myButton.UseVisualStyleBackColor = true;
-        this.myButton.Click += new System.EventHandler(this.myClick);
+        this.myButton.Click += new System.EventHandler(this.myButton_Click);
         // 
         // LoginForm
         // 
@@ -143,7 +143,7 @@ public sealed class HttpTestForm : Form
 
     }
 
-    private void btnClick2(object sender, EventArgs e)
+    private void btnSetGet_Click(object sender, EventArgs e)
     {
         HttpWebRequest req = CreateRequest(txtUrl.Text);
         req.Method = "POST";
@@ -199,17 +199,17 @@ public sealed class HttpTestForm : Form
 
     private void btnBug_Click(object sender, EventArgs e)
     {
-        string gateway = @"d:\1\Video.flv";
+        string filePath = @"d:\1\Video.flv";
 
         HttpWebRequest Request = DownloadJob.CreateRequest("http://files.example/download/sample_video.flv");
-        if (File.Exists(gateway))
+        if (File.Exists(filePath))
         {
-            Request.AddRange((int)new FileInfo(gateway).Length);
+            Request.AddRange((int)new FileInfo(filePath).Length);
         }
 
         using (WebResponse Response = Request.GetResponse())
         using (Stream Stream1 = Response.GetResponseStream())
-        using (FileStream Stream2 = new FileStream(gateway, ((HttpWebResponse)Response).StatusCode == HttpStatusCode.PartialContent ? FileMode.Append : FileMode.Create, FileAccess.Write, FileShare.Read))
+        using (FileStream Stream2 = new FileStream(filePath, ((HttpWebResponse)Response).StatusCode == HttpStatusCode.PartialContent ? FileMode.Append : FileMode.Create, FileAccess.Write, FileShare.Read))
         {
             byte[] Buffer = new byte[5000];
             int BytesSize = 0;
@@ -220,7 +220,7 @@ public sealed class HttpTestForm : Form
         }
     }
 
-    private void myClick(object sender, EventArgs e)
+    private void myButton_Click(object sender, EventArgs e)
     {
     }
 }
